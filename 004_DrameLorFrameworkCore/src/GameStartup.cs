@@ -148,7 +148,7 @@ namespace DrameLor.Framework.Core
                 }
 
                 // Unscaled time keeps fades running even when Time.timeScale is 0.
-                elapsed += Time.unscaledDeltaTime;
+                elapsed += UnityEngine.Time.unscaledDeltaTime;
                 float t = Mathf.Clamp01(elapsed / duration);
                 // Smoothstep eases the fade at both ends, for example t = 0.25 gives 0.15625 and t
                 // = 0.5 stays 0.5.
@@ -171,7 +171,7 @@ namespace DrameLor.Framework.Core
             float elapsed = 0f;
             while (elapsed < duration)
             {
-                elapsed += Time.unscaledDeltaTime;
+                elapsed += UnityEngine.Time.unscaledDeltaTime;
                 await Task.Yield();
             }
         }

@@ -1,0 +1,37 @@
+using DrameLor.Framework.Audio;
+using DrameLor.Framework.Core;
+using DrameLor.Framework.Core.Events;
+using DrameLor.Framework.Core.Lifecycle;
+using DrameLor.Framework.Core.Logging;
+using DrameLor.Framework.Core.SceneManagement;
+using DrameLor.Framework.Core.Time;
+using UnityEngine;
+using Xunit;
+
+public class GlobalStartTests : EngineTest
+{
+    [Fact]
+    public void GlobalBootstrapperRunsFrameworkRootsAndServesTheirServices()
+    {
+        EngineHost.RegisterScene("Startup", () =>
+        {
+            var global = new GameObject("Framework");
+            global.AddComponent<GlobalFrameworkBootstrapper>();
+            foreach (var type in new[] { typeof(EventBusRoot), typeof(LoggingRoot), typeof(TimeRoot), typeof(SceneManagementRoot), typeof(AudioRoot) })
+                new GameObject(type.Name, type).transform.SetParent(global.transform);
+        });
+
+        EngineHost.LoadScene("Startup");
+        EngineHost.RunFrame();
+
+        var bootstrapper = GlobalFrameworkBootstrapper.Instance;
+        Assert.True(bootstrapper.IsReady);
+        Assert.Equal(FrameworkState.Running, bootstrapper.Lifecycle.State);
+        Assert.NotNull(bootstrapper.Context.GetService<IEventBus>());
+        Assert.NotNull(bootstrapper.Context.GetService<ILogService>());
+        Assert.NotNull(bootstrapper.Context.GetService<ITimeService>());
+        Assert.NotNull(bootstrapper.Context.GetService<SceneTransitionService>());
+        Assert.NotNull(bootstrapper.Context.GetService<IAudioService>());
+        Assert.Equal("DontDestroyOnLoad", bootstrapper.gameObject.scene.name);
+    }
+}
