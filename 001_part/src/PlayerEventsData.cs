@@ -14,6 +14,13 @@ public readonly struct InteractiorDetectedEvent
 }
 
 /// <summary>
+/// Published by PlayerInteraction when the current target is lost.
+/// </summary>
+public readonly struct InteractorLostEvent
+{
+}
+
+/// <summary>
 /// Published by PlayerRoot.OnItemPickedUp.
 /// </summary>
 public readonly struct ItemPickUpEvent

@@ -3,7 +3,6 @@ using DG.Tweening;
 using DrameLor.Framework.Core.Events;
 using DrameLor.Framework.Input;
 using UnityEngine;
-using UnityEngine.Assertions;
 
 /// <summary>
 /// Each frame this casts a ray from the player camera and keeps at most one Interactable as the
