@@ -5,6 +5,7 @@ using DrameLor.Framework.Core.Lifecycle;
 using DrameLor.Framework.Core.Logging;
 using DrameLor.Framework.Core.SceneManagement;
 using DrameLor.Framework.Core.Time;
+using DrameLor.Framework.Input;
 using UnityEngine;
 using Xunit;
 
@@ -17,8 +18,9 @@ public class GlobalStartTests : EngineTest
         {
             var global = new GameObject("Framework");
             global.AddComponent<GlobalFrameworkBootstrapper>();
-            foreach (var type in new[] { typeof(EventBusRoot), typeof(LoggingRoot), typeof(TimeRoot), typeof(SceneManagementRoot), typeof(AudioRoot) })
+            foreach (var type in new[] { typeof(EventBusRoot), typeof(LoggingRoot), typeof(TimeRoot), typeof(SceneManagementRoot), typeof(AudioRoot), typeof(InputRoot) })
                 new GameObject(type.Name, type).transform.SetParent(global.transform);
+            GameInput.Configure(global.GetComponentInChildren<InputRoot>());
         });
 
         EngineHost.LoadScene("Startup");
@@ -32,6 +34,7 @@ public class GlobalStartTests : EngineTest
         Assert.NotNull(bootstrapper.Context.GetService<ITimeService>());
         Assert.NotNull(bootstrapper.Context.GetService<SceneTransitionService>());
         Assert.NotNull(bootstrapper.Context.GetService<IAudioService>());
+        Assert.NotNull(bootstrapper.Context.GetService<IInputService>());
         Assert.Equal("DontDestroyOnLoad", bootstrapper.gameObject.scene.name);
     }
 }

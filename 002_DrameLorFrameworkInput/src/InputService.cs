@@ -1,0 +1,99 @@
+using System;
+using DrameLor.Framework.Input.Providers;
+using UnityEngine;
+
+namespace DrameLor.Framework.Input
+{
+    /// <summary>
+    /// The game's input facade over one provider, the NewInputProvider in the shipped game. The
+    /// gameplay values are read once per frame, so every reader in a frame sees the same ones.
+    /// </summary>
+    public sealed class InputService : IInputService
+    {
+        private readonly IInputProvider _provider;
+        private InputFrame _frame;
+        private int _frameCount = -1;
+
+        public InputService(IInputProvider provider)
+        {
+            _provider = provider ?? throw new ArgumentNullException(nameof(provider));
+            // Legacy is the only other backend the enum names.
+            Backend = provider is NewInputProvider ? InputBackend.NewInputSystem : InputBackend.Legacy;
+        }
+
+        public string ProfileName { get; private set; }
+        public InputBackend Backend { get; }
+        public bool IsActive => _provider.IsActive;
+        public bool IsRebinding => _provider.IsRebinding;
+        public Vector2 Move => Current.Move;
+        public Vector2 Look => Current.Look;
+        public bool JumpPressed => Current.Jump;
+        public bool SprintHeld => Current.Sprint;
+        public bool InteractPressed => Current.Interact;
+
+        private InputFrame Current
+        {
+            get
+            {
+                if (_frameCount != Time.frameCount)
+                {
+                    _frame = _provider.ReadFrame();
+                    _frameCount = Time.frameCount;
+                }
+
+                return _frame;
+            }
+        }
+
+        /// <summary>
+        /// UIOnly is no map: it deactivates the provider, so gameplay reads nothing until another
+        /// profile is set.
+        /// </summary>
+        public void SetProfile(string profileName)
+        {
+            if (profileName == InputProfile.UIOnly.ToString())
+            {
+                _provider.Deactivate();
+            }
+            else
+            {
+                _provider.SetProfile(profileName);
+                _provider.Activate();
+            }
+
+            ProfileName = profileName;
+            ForgetFrame();
+        }
+
+        public void Activate()
+        {
+            _provider.Activate();
+            ForgetFrame();
+        }
+
+        public void Deactivate()
+        {
+            _provider.Deactivate();
+            ForgetFrame();
+        }
+
+        public bool HasAction(string actionName) => _provider.HasAction(actionName);
+        public T ReadValue<T>(string actionName) where T : struct => _provider.ReadValue<T>(actionName);
+        public bool WasPressedThisFrame(string actionName) => _provider.WasPressedThisFrame(actionName);
+        public bool WasReleasedThisFrame(string actionName) => _provider.WasReleasedThisFrame(actionName);
+        public bool IsPressed(string actionName) => _provider.IsPressed(actionName);
+        public string GetBindingDisplayName(string actionName, int bindingIndex = 0) => _provider.GetBindingDisplayName(actionName, bindingIndex);
+
+        public void StartRebind(string actionName, int bindingIndex, Action<string> onComplete = null, Action onCancel = null) =>
+            _provider.StartRebind(actionName, bindingIndex, onComplete, onCancel);
+
+        public void CancelRebind() => _provider.CancelRebind();
+        public void ResetBinding(string actionName, int bindingIndex) => _provider.ResetBinding(actionName, bindingIndex);
+        public void Dispose() => _provider.Dispose();
+
+        /// <summary>
+        /// A switch within a frame must not leave the old profile's values in use for the rest of it.
+        /// </summary>
+        private void ForgetFrame() => _frameCount = -1;
+    }
+}

@@ -1,0 +1,50 @@
+// Stand-in for Cinemachine (CinemachineVirtualCamera): written for this project, not the
+// package's code.
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace Cinemachine
+{
+    /// <summary>
+    /// A camera pose. The most recently enabled one that is still live drives the brain.
+    /// </summary>
+    public class CinemachineVirtualCamera : MonoBehaviour
+    {
+        private static readonly List<CinemachineVirtualCamera> _enabledOrder = new List<CinemachineVirtualCamera>();
+
+        static CinemachineVirtualCamera()
+        {
+            EngineHost.Resetting += _enabledOrder.Clear;
+        }
+
+        /// <summary>
+        /// The live camera: the last enabled one that is still active and enabled, or null.
+        /// </summary>
+        internal static CinemachineVirtualCamera Live
+        {
+            get
+            {
+                for (int i = _enabledOrder.Count - 1; i >= 0; i--)
+                {
+                    CinemachineVirtualCamera camera = _enabledOrder[i];
+
+                    if (camera != null && camera.isActiveAndEnabled)
+                        return camera;
+                }
+
+                return null;
+            }
+        }
+
+        private void OnEnable()
+        {
+            _enabledOrder.Remove(this);
+            _enabledOrder.Add(this);
+        }
+
+        private void OnDisable()
+        {
+            _enabledOrder.Remove(this);
+        }
+    }
+}

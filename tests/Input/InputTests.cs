@@ -1,0 +1,158 @@
+using System;
+using System.IO;
+using System.Reflection;
+using DrameLor.Framework.Audio;
+using DrameLor.Framework.Core.Events;
+using DrameLor.Framework.Core.Lifecycle;
+using DrameLor.Framework.Core.Logging;
+using DrameLor.Framework.Core.SceneManagement;
+using DrameLor.Framework.Core.Time;
+using DrameLor.Framework.Input;
+using DrameLor.Framework.Input.Providers;
+using UnityEngine;
+using UnityEngine.InputSystem;
+using Xunit;
+
+/// <summary>
+/// The shipped actions asset and the game's three profiles, set on InputRoot as the scene sets them.
+/// </summary>
+internal static class GameInput
+{
+    public static InputActionAsset Load() =>
+        InputActionAsset.FromJson(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "GameInput.inputactions")));
+
+    public static InputProfileConfig Profile(string name, string map = null) =>
+        new InputProfileConfig { ProfileName = name, ActionMapName = map ?? name };
+
+    public static void Configure(InputRoot root)
+    {
+        Set(root, "_actions", Load());
+        Set(root, "_profiles", new[] { Profile("FirstPerson"), Profile("Inspection"), Profile("ItemInspection") });
+    }
+
+    private static void Set(object target, string field, object value) =>
+        target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
+}
+
+public class InputTests : EngineTest
+{
+    private static void Press(string path, float value = 1f) => InputHost.SetControl(path, value);
+
+    private static IInputService StartGlobal()
+    {
+        EngineHost.RegisterScene("Startup", () =>
+        {
+            var global = new GameObject("Framework").AddComponent<GlobalFrameworkBootstrapper>();
+            foreach (Type type in new[] { typeof(EventBusRoot), typeof(LoggingRoot), typeof(TimeRoot), typeof(SceneManagementRoot), typeof(AudioRoot), typeof(InputRoot) })
+                new GameObject(type.Name, type).transform.SetParent(global.transform);
+            GameInput.Configure(global.GetComponentInChildren<InputRoot>());
+        });
+        EngineHost.LoadScene("Startup");
+        EngineHost.RunFrame();
+        return GlobalFrameworkBootstrapper.Instance.Context.GetService<IInputService>();
+    }
+
+    [Fact]
+    public void InputRootServesProfilesFrameValuesQueriesAndRebinding()
+    {
+        IInputService input = StartGlobal();
+        input.SetProfile("FirstPerson");
+        Assert.Equal(InputBackend.NewInputSystem, input.Backend);
+        foreach (string key in new[] { "<Keyboard>/w", "<Keyboard>/d", "<Keyboard>/space", "<Keyboard>/leftShift", "<Keyboard>/E" })
+            Press(key);
+        InputHost.SetControl("<Mouse>/delta", new Vector2(3f, -2f));
+        EngineHost.RunFrame();
+        Assert.Equal(0.7071f, input.Move.x, 3);
+        Assert.Equal(0.7071f, input.Move.y, 3);
+        Assert.Equal(new Vector2(3f, -2f), input.Look);
+        Assert.True(input.JumpPressed && input.SprintHeld && input.InteractPressed);
+        EngineHost.RunFrame();
+        Assert.Equal(Vector2.zero, input.Look);
+        Assert.False(input.JumpPressed || input.InteractPressed);
+        Assert.True(input.SprintHeld);
+        Assert.Equal("W/A/S/D", input.GetBindingDisplayName("Move"));
+        Assert.Equal("Left Shift", input.GetBindingDisplayName("Sprint"));
+
+        input.SetProfile("UIOnly");
+        Assert.False(input.IsActive);
+        Assert.Equal("UIOnly", input.ProfileName);
+        Assert.Equal(Vector2.zero, input.Move);
+
+        input.SetProfile("Inspection");
+        InputHost.SetControl("<Mouse>/position", new Vector2(100f, 50f));
+        Press("<Mouse>/leftButton");
+        EngineHost.RunFrame();
+        Assert.False(input.HasAction("Move"));
+        Assert.Equal(new Vector2(100f, 50f), input.ReadValue<Vector2>("PointerPosition"));
+        Assert.True(input.WasPressedThisFrame("Drag") && input.IsPressed("Drag"));
+        Press("<Mouse>/leftButton", 0f);
+        EngineHost.RunFrame();
+        Assert.True(input.WasReleasedThisFrame("Drag"));
+
+        input.SetProfile("FirstPerson");
+        string completed = null;
+        bool cancelled = false;
+        input.StartRebind("Interact", 0, name => completed = name);
+        Assert.True(input.IsRebinding);
+        Press("<Keyboard>/q");
+        Assert.Equal("Q", completed);
+        Press("<Keyboard>/q", 0f);
+        EngineHost.RunFrame();
+        Press("<Keyboard>/q");
+        EngineHost.RunFrame();
+        Assert.True(input.InteractPressed);
+        input.StartRebind("Jump", 0, null, () => cancelled = true);
+        Press("<Keyboard>/escape");
+        Assert.True(cancelled && !input.IsRebinding);
+        Assert.Equal("Space", input.GetBindingDisplayName("Jump"));
+        input.ResetBinding("Interact", 0);
+        Assert.Equal("E", input.GetBindingDisplayName("Interact"));
+    }
+
+    [Fact]
+    public void ProviderRejectsReservedDuplicateAndUnmappedProfiles()
+    {
+        InputActionAsset asset = GameInput.Load();
+        Assert.Throws<ArgumentException>(() => new NewInputProvider(asset, new[] { GameInput.Profile("UIOnly", "FirstPerson") }));
+        Assert.Throws<ArgumentException>(() => new NewInputProvider(asset, new[] { GameInput.Profile("FirstPerson"), GameInput.Profile("FirstPerson", "Inspection") }));
+        Assert.Throws<ArgumentException>(() => new NewInputProvider(asset, new[] { GameInput.Profile("Menu") }));
+        var provider = new NewInputProvider(asset, new[] { GameInput.Profile("FirstPerson") });
+        Assert.Throws<InvalidOperationException>(() => provider.SetProfile("Inspection"));
+    }
+
+    [Fact]
+    public void WrongActionTypeLeavesTheOldProfileInPlace()
+    {
+        InputActionAsset asset = InputActionAsset.FromJson("""
+            {"name":"T","maps":[
+              {"name":"Good","actions":[{"name":"Jump","type":"Button"}],"bindings":[{"path":"<Keyboard>/space","action":"Jump"}]},
+              {"name":"Bad","actions":[{"name":"Jump","type":"Value","expectedControlType":"Axis"}],"bindings":[]}]}
+            """);
+        var provider = new NewInputProvider(asset, new[] { GameInput.Profile("Good"), GameInput.Profile("Bad") });
+        provider.SetProfile("Good");
+        provider.Activate();
+        Assert.Throws<InvalidOperationException>(() => provider.SetProfile("Bad"));
+        Press("<Keyboard>/space");
+        EngineHost.RunFrame();
+        Assert.True(provider.ReadFrame().Jump);
+    }
+
+    [Fact]
+    public void CompositeHeaderIsNotRebindableAndDisposeCancelsAndEndsUse()
+    {
+        var provider = new NewInputProvider(GameInput.Load(), new[] { GameInput.Profile("FirstPerson") });
+        provider.SetProfile("FirstPerson");
+        provider.Activate();
+        Assert.Throws<InvalidOperationException>(() => provider.StartRebind("Move", 0, null, null));
+        Press("<Keyboard>/w");
+        EngineHost.RunFrame();
+        Assert.Equal(Vector2.up, provider.ReadFrame().Move);
+
+        bool cancelled = false;
+        provider.StartRebind("Move", 1, null, () => cancelled = true);
+        provider.Dispose();
+        Assert.True(cancelled);
+        Assert.Throws<ObjectDisposedException>(() => provider.ReadFrame());
+        Assert.Throws<ObjectDisposedException>(() => provider.SetProfile("FirstPerson"));
+    }
+}
