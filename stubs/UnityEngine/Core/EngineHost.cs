@@ -21,6 +21,7 @@ namespace UnityEngine
             new List<(SceneData, AsyncOperation)>();
         private static readonly Dictionary<(Type, string), MethodInfo> _messages =
             new Dictionary<(Type, string), MethodInfo>();
+        private static readonly Dictionary<Type, int> _executionOrders = new Dictionary<Type, int>();
         private static readonly EngineSynchronizationContext _context = new EngineSynchronizationContext();
 
         private static SceneData _activeScene;
@@ -605,8 +606,15 @@ namespace UnityEngine
             return snapshot.ToArray();
         }
 
-        private static int ExecutionOrder(MonoBehaviour behaviour) =>
-            behaviour.GetType().GetCustomAttribute<DefaultExecutionOrder>(true)?.order ?? 0;
+        private static int ExecutionOrder(MonoBehaviour behaviour)
+        {
+            Type type = behaviour.GetType();
+
+            if (!_executionOrders.TryGetValue(type, out int order))
+                _executionOrders[type] = order = type.GetCustomAttribute<DefaultExecutionOrder>(true)?.order ?? 0;
+
+            return order;
+        }
 
         /// <summary>
         /// Calls a message the way Unity does: by name, whatever its access, the most derived
