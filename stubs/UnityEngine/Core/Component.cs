@@ -85,13 +85,5 @@ namespace UnityEngine
             if (routine != null)
                 routine._stopped = true;
         }
-
-        public void StopAllCoroutines()
-        {
-            foreach (Coroutine routine in _coroutines)
-                routine._stopped = true;
-
-            _coroutines.Clear();
-        }
     }
 }

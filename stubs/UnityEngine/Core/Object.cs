@@ -25,8 +25,6 @@ namespace UnityEngine
 
         internal virtual void SetName(string value) => _name = value ?? string.Empty;
 
-        public int GetInstanceID() => _instanceId;
-
         public static bool operator ==(Object a, Object b)
         {
             bool aNull = IsNull(a);

@@ -82,7 +82,6 @@ namespace UnityEngine
     public sealed class CharacterController : Collider
     {
         public float height { get; set; } = 2f;
-        public float radius { get; set; } = 0.5f;
         public Vector3 center { get; set; } = Vector3.zero;
         public float stepOffset { get; set; } = 0.3f;
         public bool isGrounded { get; private set; }
@@ -161,21 +160,6 @@ namespace UnityEngine
         {
             _layers ??= ReadLayers();
             return string.IsNullOrEmpty(layerName) ? -1 : _layers.IndexOf(layerName);
-        }
-
-        public static int GetMask(params string[] layerNames)
-        {
-            int mask = 0;
-
-            foreach (string layerName in layerNames)
-            {
-                int layer = NameToLayer(layerName);
-
-                if (layer >= 0)
-                    mask |= 1 << layer;
-            }
-
-            return mask;
         }
 
         private static List<string> ReadLayers()
