@@ -1,5 +1,4 @@
 using DrameLor.Framework.Audio;
-using DrameLor.Framework.Core;
 using DrameLor.Framework.Core.Events;
 using DrameLor.Framework.Core.Lifecycle;
 using DrameLor.Framework.Core.Logging;
@@ -14,14 +13,7 @@ public class GlobalStartTests : EngineTest
     [Fact]
     public void GlobalBootstrapperRunsFrameworkRootsAndServesTheirServices()
     {
-        EngineHost.RegisterScene("Startup", () =>
-        {
-            var global = new GameObject("Framework");
-            global.AddComponent<GlobalFrameworkBootstrapper>();
-            foreach (var type in new[] { typeof(EventBusRoot), typeof(LoggingRoot), typeof(TimeRoot), typeof(SceneManagementRoot), typeof(AudioRoot), typeof(InputRoot) })
-                new GameObject(type.Name, type).transform.SetParent(global.transform);
-            GameInput.Configure(global.GetComponentInChildren<InputRoot>());
-        });
+        EngineHost.RegisterScene("Startup", GameScenes.BuildFramework);
 
         EngineHost.LoadScene("Startup");
         EngineHost.RunFrame();

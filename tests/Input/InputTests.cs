@@ -1,12 +1,5 @@
 using System;
-using System.IO;
-using System.Reflection;
-using DrameLor.Framework.Audio;
-using DrameLor.Framework.Core.Events;
 using DrameLor.Framework.Core.Lifecycle;
-using DrameLor.Framework.Core.Logging;
-using DrameLor.Framework.Core.SceneManagement;
-using DrameLor.Framework.Core.Time;
 using DrameLor.Framework.Input;
 using DrameLor.Framework.Input.Providers;
 using UnityEngine;
@@ -14,24 +7,14 @@ using UnityEngine.InputSystem;
 using Xunit;
 
 /// <summary>
-/// The shipped actions asset and the game's three profiles, set on InputRoot as the scene sets them.
+/// The game's profiles, as the scene sets them on InputRoot.
 /// </summary>
 internal static class GameInput
 {
-    public static InputActionAsset Load() =>
-        InputActionAsset.FromJson(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "GameInput.inputactions")));
+    public static InputActionAsset Load() => GameScenes.LoadActions();
 
     public static InputProfileConfig Profile(string name, string map = null) =>
         new InputProfileConfig { ProfileName = name, ActionMapName = map ?? name };
-
-    public static void Configure(InputRoot root)
-    {
-        Set(root, "_actions", Load());
-        Set(root, "_profiles", new[] { Profile("FirstPerson"), Profile("Inspection"), Profile("ItemInspection") });
-    }
-
-    private static void Set(object target, string field, object value) =>
-        target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
 }
 
 public class InputTests : EngineTest
@@ -40,13 +23,7 @@ public class InputTests : EngineTest
 
     private static IInputService StartGlobal()
     {
-        EngineHost.RegisterScene("Startup", () =>
-        {
-            var global = new GameObject("Framework").AddComponent<GlobalFrameworkBootstrapper>();
-            foreach (Type type in new[] { typeof(EventBusRoot), typeof(LoggingRoot), typeof(TimeRoot), typeof(SceneManagementRoot), typeof(AudioRoot), typeof(InputRoot) })
-                new GameObject(type.Name, type).transform.SetParent(global.transform);
-            GameInput.Configure(global.GetComponentInChildren<InputRoot>());
-        });
+        EngineHost.RegisterScene("Startup", GameScenes.BuildFramework);
         EngineHost.LoadScene("Startup");
         EngineHost.RunFrame();
         return GlobalFrameworkBootstrapper.Instance.Context.GetService<IInputService>();
