@@ -7,21 +7,9 @@ namespace UnityEngine.UI
     public static class UIHost
     {
         /// <summary>
-        /// Clicks the button as a pointer would: only when it is active, enabled and interactable,
-        /// and no enabled CanvasGroup above it turns off interaction or raycasts. Returns whether
-        /// it clicked.
-        /// </summary>
-        public static bool Click(Button button)
-        {
-            if (!IsClickable(button))
-                return false;
-
-            button.onClick.Invoke();
-            return true;
-        }
-
-        /// <summary>
-        /// Clicks the first clickable button whose object has the given name.
+        /// Clicks the first button with the given name that a pointer could click: active, enabled
+        /// and interactable, no enabled CanvasGroup above it turning off interaction or raycasts,
+        /// and none drawn over it blocking raycasts. Returns whether it clicked.
         /// </summary>
         public static bool Click(string buttonName)
         {
@@ -67,7 +55,33 @@ namespace UnityEngine.UI
                 }
             }
 
+            bool passed = false;
+            foreach (GameObject root in button.gameObject.scene.GetRootGameObjects())
+            {
+                if (Covers(root.transform, button.transform, ref passed))
+                    return false;
+            }
+
             return true;
+        }
+
+        /// <summary>
+        /// Whether a raycast-blocking CanvasGroup comes after the button in the hierarchy under
+        /// the node: as on one canvas, what comes later is drawn on top.
+        /// </summary>
+        private static bool Covers(Transform node, Transform button, ref bool passed)
+        {
+            if (passed && node.TryGetComponent(out CanvasGroup group) && group.isActiveAndEnabled && group.blocksRaycasts)
+                return true;
+
+            passed |= node == button;
+            foreach (Transform child in node)
+            {
+                if (Covers(child, button, ref passed))
+                    return true;
+            }
+
+            return false;
         }
     }
 }

@@ -14,6 +14,8 @@ public class MenuTests : EngineTest
         Assert.True(fade.alpha > 0.95f);
         EngineHost.RunSeconds(1.5f);
         Assert.InRange(fade.alpha, 0.3f, 0.7f);
+        // The fade still covers the buttons: the click doesn't reach Play.
+        Assert.False(UIHost.Click("PlayButton"));
         EngineHost.RunSeconds(1.6f);
         Assert.Equal(0f, fade.alpha);
 
@@ -33,6 +35,7 @@ public class MenuTests : EngineTest
     public void ExitButtonQuits()
     {
         ToMenu();
+        EngineHost.RunSeconds(3.1f);
         Assert.True(UIHost.Click("ExitButton"));
         Assert.True(EngineHost.QuitRequested);
     }
