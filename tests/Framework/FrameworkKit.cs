@@ -10,7 +10,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Shared helpers for the framework tests: scenes, frames, serialized fields and the console.
+/// Shared helpers for the framework tests: scenes, frames and the console.
 /// </summary>
 internal static class FrameworkKit
 {
@@ -32,25 +32,6 @@ internal static class FrameworkKit
     }
 
     /// <summary>
-    /// Sets a private serialized field, as the scene file would.
-    /// </summary>
-    public static void Set(object target, string field, object value)
-    {
-        for (Type type = target.GetType(); type != null; type = type.BaseType)
-        {
-            FieldInfo info = type.GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
-
-            if (info != null)
-            {
-                info.SetValue(target, value);
-                return;
-            }
-        }
-
-        throw new MissingFieldException(target.GetType().Name, field);
-    }
-
-    /// <summary>
     /// Builds the persistent framework object with one child per root type (call inside a scene builder).
     /// </summary>
     public static GameObject Global(params Type[] roots)
@@ -69,9 +50,14 @@ internal static class FrameworkKit
         EngineHost.LoadScene(scene);
     }
 
-    public static GlobalFrameworkBootstrapper StartGlobal(params Type[] roots)
+    public static GlobalFrameworkBootstrapper StartGlobal(params Type[] roots) => StartGlobal(() => Global(roots));
+
+    /// <summary>
+    /// Loads a startup scene that builds the persistent framework, and runs its first frame.
+    /// </summary>
+    public static GlobalFrameworkBootstrapper StartGlobal(Action build)
     {
-        Load("Startup", () => Global(roots));
+        Load("Startup", build);
         EngineHost.RunFrame();
         return GlobalFrameworkBootstrapper.Instance;
     }

@@ -13,12 +13,7 @@ public class GlobalStartTests : EngineTest
     [Fact]
     public void GlobalBootstrapperRunsFrameworkRootsAndServesTheirServices()
     {
-        EngineHost.RegisterScene("Startup", GameScenes.BuildFramework);
-
-        EngineHost.LoadScene("Startup");
-        EngineHost.RunFrame();
-
-        var bootstrapper = GlobalFrameworkBootstrapper.Instance;
+        var bootstrapper = FrameworkKit.StartGlobal(GameScenes.BuildFramework);
         Assert.True(bootstrapper.IsReady);
         Assert.Equal(FrameworkState.Running, bootstrapper.Lifecycle.State);
         Assert.NotNull(bootstrapper.Context.GetService<IEventBus>());

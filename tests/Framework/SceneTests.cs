@@ -22,8 +22,8 @@ public class SceneTests : EngineTest
             Global(typeof(EventBusRoot));
             group = new GameObject("Logo").AddComponent<CanvasGroup>();
             var logos = new GameObject("Logos").AddComponent<StartupLogoSequence>();
-            Set(logos, "_splashes", new[] { new StartupSplash { CanvasGroup = group, FadeInDuration = 0.2f, DisplayDuration = 0.2f, FadeOutDuration = 0.2f } });
-            Set(new GameObject("Startup").AddComponent<GameStartup>(), "_logoSequence", logos);
+            GameScenes.Set(logos, "_splashes", new[] { new StartupSplash { CanvasGroup = group, FadeInDuration = 0.2f, DisplayDuration = 0.2f, FadeOutDuration = 0.2f } });
+            GameScenes.Set(new GameObject("Startup").AddComponent<GameStartup>(), "_logoSequence", logos);
         });
         Assert.False(group.gameObject.activeSelf);
 

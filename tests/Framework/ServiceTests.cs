@@ -134,9 +134,9 @@ public class ServiceTests : EngineTest
         Load("Startup", () =>
         {
             root = Global(typeof(AudioRoot)).GetComponentInChildren<AudioRoot>();
-            Set(root, "_masterVolume", 0.5f);
-            Set(root, "_musicVolume", 0.8f);
-            Set(root, "_sfxVolume", 0.6f);
+            GameScenes.Set(root, "_masterVolume", 0.5f);
+            GameScenes.Set(root, "_musicVolume", 0.8f);
+            GameScenes.Set(root, "_sfxVolume", 0.6f);
         });
         EngineHost.RunFrame();
         var audio = Service<IAudioService>();

@@ -1,19 +1,11 @@
 using Cinemachine;
-using DrameLor.Framework.Core.Events;
-using DrameLor.Framework.Core.Lifecycle;
 using UnityEngine;
 using UnityEngine.InputSystem;
 using Xunit;
 
 public class BoardTests : GameTest
 {
-    private static readonly Vector3 CameraAt = new Vector3(0f, 1.6f, 0.6f);
     private static readonly Material Outline = new Material { name = "Outline" };
-
-    private sealed class Pickup : IPickupable
-    {
-        public string ItemId { get; set; }
-    }
 
     [Fact]
     public void PickedPhotoAppearsAndTheViewHighlightsFlipsDragsAndExits()
@@ -22,7 +14,7 @@ public class BoardTests : GameTest
         Assert.True(items[1].gameObject.activeSelf);
         Assert.Contains("sfx_paper", Sounds);
 
-        Point(items[1].transform.position);
+        PointAt(items[1].transform.position);
         EngineHost.RunFrame();
         Assert.Same(Outline, items[1].GetComponent<MeshRenderer>().sharedMaterials[1]);
 
@@ -44,7 +36,7 @@ public class BoardTests : GameTest
     public void FlipIsIgnoredWhileRotatingAndWhileDragging()
     {
         Transform photo = EnterBoard()[0].transform;
-        Point(photo.position);
+        PointAt(photo.position);
         Press("<Keyboard>/e");
         Press("<Keyboard>/e");
         EngineHost.RunSeconds(0.6f);
@@ -67,7 +59,8 @@ public class BoardTests : GameTest
     }
 
     /// <summary>
-    /// A board ahead of the player with two photos; the second is picked up, then the view entered.
+    /// A board ahead of the player with two photos; the second is picked up from the left, then
+    /// the view entered.
     /// </summary>
     private BoardItem[] EnterBoard()
     {
@@ -87,7 +80,7 @@ public class BoardTests : GameTest
             }
 
             var camera = new GameObject("BoardCamera", typeof(CinemachineVirtualCamera));
-            camera.transform.position = CameraAt;
+            camera.transform.position = new Vector3(0f, 1.6f, 0.6f);
             var drag = board.AddComponent<BoardDragController>();
             GameScenes.Set(drag, "_board", board.AddComponent<Board>());
             GameScenes.Set(drag, "_boardSurface", surface.transform);
@@ -97,34 +90,15 @@ public class BoardTests : GameTest
             GameScenes.Set(board.GetComponent<Board>(), "_items", items);
             GameScenes.Set(board.GetComponent<Board>(), "_dragController", drag);
             GameScenes.Set(level.RoomRoot, "_boardDragController", drag);
+            PictureOnTheLeft(level, "photo_2", 1.5f);
         });
         Assert.False(items[1].gameObject.activeSelf);
 
-        GlobalFrameworkBootstrapper.Instance.Context.GetService<IEventBus>()
-            .Publish(new ItemPickUpEvent(new Pickup { ItemId = "photo_2" }));
+        Turn(-90f, 0f);
+        PickAhead();
+        Turn(90f, 0f);
         Press("<Keyboard>/e");
         return items;
-    }
-
-    /// <summary>
-    /// Puts the mouse over a world point as seen from the board camera (1920x1080, fov 60).
-    /// </summary>
-    private static void Point(Vector3 world)
-    {
-        Vector3 d = world - CameraAt;
-        float tan = Mathf.Tan(30f * Mathf.Deg2Rad);
-        InputHost.SetControl("<Mouse>/position", new Vector2(960f * (1f + d.x / d.z / (tan * 16f / 9f)), 540f * (1f + d.y / d.z / tan)));
-    }
-
-    private static void Drag(Vector3 from, Vector3 to)
-    {
-        Point(from);
-        InputHost.SetControl("<Mouse>/leftButton", 1f);
-        EngineHost.RunFrame();
-        Point(to);
-        EngineHost.RunFrame();
-        InputHost.SetControl("<Mouse>/leftButton", 0f);
-        EngineHost.RunFrame();
     }
 
     private sealed class Near : System.Collections.Generic.IEqualityComparer<Vector3>

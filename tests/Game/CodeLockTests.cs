@@ -6,8 +6,6 @@ using Xunit;
 
 public class CodeLockTests : GameTest
 {
-    private static readonly Vector3 CameraAt = new Vector3(0f, 1.6f, 1.2f);
-
     [Fact]
     public void TheRightCodeFromUiAndSceneButtonsOpensTheDoor()
     {
@@ -95,7 +93,7 @@ public class CodeLockTests : GameTest
             }
 
             var camera = new GameObject("LockCamera", typeof(CinemachineVirtualCamera));
-            camera.transform.position = CameraAt;
+            camera.transform.position = new Vector3(0f, 1.6f, 1.2f);
             var door = GameScenes.Box(null, "Door", new Vector3(3f, 1f, 0f), new Vector3(1f, 2f, 0.2f));
             var controller = lockObject.AddComponent<CodeLockController>();
             GameScenes.Set(controller, "_codeLock", codeLock);
@@ -112,13 +110,11 @@ public class CodeLockTests : GameTest
     }
 
     /// <summary>
-    /// Clicks a scene object through the mouse as seen from the lock camera (1920x1080, fov 60).
+    /// Clicks a scene object through the mouse as seen from the lock camera.
     /// </summary>
     private static void ClickRay(string name)
     {
-        Vector3 d = Find(name).transform.position - CameraAt;
-        float tan = Mathf.Tan(30f * Mathf.Deg2Rad);
-        InputHost.SetControl("<Mouse>/position", new Vector2(960f * (1f + d.x / d.z / (tan * 16f / 9f)), 540f * (1f + d.y / d.z / tan)));
+        PointAt(Find(name).transform.position);
         Press("<Mouse>/leftButton");
     }
 }

@@ -1,6 +1,4 @@
 using Cinemachine;
-using DrameLor.Framework.Core.Events;
-using DrameLor.Framework.Core.Lifecycle;
 using UnityEngine;
 using UnityEngine.InputSystem;
 using Xunit;
@@ -15,8 +13,7 @@ public class EaselTests : GameTest
     public void PlacingEveryPickedPieceCompletesTheEasel()
     {
         GameScenes.Level level = StartLevel("Level_2_Bedroom", Furnish);
-        PickUp("piece_1");
-        PickUp("piece_2");
+        PickUp(2);
         Assert.All(_pieces, piece => Assert.True(piece.gameObject.activeSelf && piece.DistanceToCorrectPosition() >= 0.3f));
 
         Press("<Keyboard>/e");
@@ -39,7 +36,7 @@ public class EaselTests : GameTest
     public void APieceSnapsOnlyWithinTheDistanceAndAHiddenPieceBlocksCompletion()
     {
         StartLevel("Level_2_Bedroom", Furnish);
-        PickUp("piece_1");
+        PickUp(1);
         Press("<Keyboard>/e");
 
         Drag(_pieces[0], new Vector3(0.2f, 0f, 0f));
@@ -55,31 +52,21 @@ public class EaselTests : GameTest
         Assert.True(Find("Bed").activeSelf);
     }
 
-    private static void PickUp(string itemId) =>
-        GlobalFrameworkBootstrapper.Instance.Context.GetService<IEventBus>().Publish(new ItemPickUpEvent(new Item(itemId)));
+    /// <summary>
+    /// Turns left, picks up that many of the pieces lying there, nearest first, and turns back.
+    /// </summary>
+    private static void PickUp(int count)
+    {
+        Turn(-90f, 0f);
+        for (int i = 0; i < count; i++)
+            PickAhead();
+        Turn(90f, 0f);
+    }
 
     /// <summary>
-    /// Presses on the piece, moves the pointer to its slot plus offset and releases, aiming from
-    /// the easel's camera as the main camera does once it follows it.
+    /// Drags the piece to its slot plus offset, seen as the main camera sees the easel.
     /// </summary>
-    private static void Drag(EaselPiece piece, Vector3 offset)
-    {
-        Transform eye = Find("EaselCamera").transform;
-        InputHost.SetControl("<Mouse>/position", ScreenPoint(eye, piece.transform.position));
-        InputHost.SetControl("<Mouse>/leftButton", 1f);
-        EngineHost.RunFrame();
-        InputHost.SetControl("<Mouse>/position", ScreenPoint(eye, piece.CorrectPosition + offset));
-        EngineHost.RunFrame();
-        InputHost.SetControl("<Mouse>/leftButton", 0f);
-        EngineHost.RunFrame();
-    }
-
-    private static Vector2 ScreenPoint(Transform eye, Vector3 world)
-    {
-        Vector3 local = Quaternion.Inverse(eye.rotation) * (world - eye.position);
-        float half = Mathf.Tan(30f * Mathf.Deg2Rad);
-        return new Vector2((local.x / local.z / (half * 1920f / 1080f) + 1f) * 960f, (local.y / local.z / half + 1f) * 540f);
-    }
+    private static void Drag(EaselPiece piece, Vector3 offset) => Drag(piece.transform.position, piece.CorrectPosition + offset);
 
     private void Furnish(GameScenes.Level level)
     {
@@ -108,6 +95,8 @@ public class EaselTests : GameTest
         GameScenes.Set(drag, "_easelSurface", surface.transform);
         GameScenes.Set(drag, "_pieceLayer", (LayerMask)(1 << GameScenes.DraggableLayer));
         GameScenes.Set(level.RoomRoot, "_easelController", drag);
+        PictureOnTheLeft(level, "piece_1", 1.5f);
+        PictureOnTheLeft(level, "piece_2", 2f);
 
         var fields = new (string, object)[]
         {
@@ -117,12 +106,5 @@ public class EaselTests : GameTest
         };
         foreach ((string field, object value) in fields)
             GameScenes.Set(_easel, field, value);
-    }
-
-    private sealed class Item : IPickupable
-    {
-        public Item(string itemId) => ItemId = itemId;
-
-        public string ItemId { get; }
     }
 }

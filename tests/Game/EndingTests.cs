@@ -53,7 +53,7 @@ public class EndingTests : GameTest
     {
         EngineHost.RegisterScene("MainMenu", GameScenes.BuildMainMenu);
         EngineHost.RegisterScene("Final_1", () => BuildEnding("MainMenu"));
-        EngineHost.LoadScene("Boot");
+        FrameworkKit.StartGlobal(GameScenes.BuildFramework);
         EngineHost.LoadScene("Final_1");
         EngineHost.RunFrame();
         CanvasGroup fade = Find("EndingFade").GetComponent<CanvasGroup>();

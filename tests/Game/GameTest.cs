@@ -4,6 +4,8 @@ using System.Reflection;
 using UnityEngine;
 using UnityEngine.InputSystem;
 using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
 
 /// <summary>
 /// Runs the game as the example does: the persistent framework, then a level scene built by the
@@ -19,7 +21,6 @@ public abstract class GameTest : EngineTest
     {
         EngineHost.SoundStarted += OnSound;
         Application.logMessageReceived += OnLog;
-        EngineHost.RegisterScene("Boot", GameScenes.BuildFramework);
     }
 
     public override void Dispose()
@@ -53,7 +54,7 @@ public abstract class GameTest : EngineTest
             level = GameScenes.BuildLevel(nextLevel);
             furnish(level);
         });
-        EngineHost.LoadScene("Boot");
+        FrameworkKit.StartGlobal(GameScenes.BuildFramework);
         EngineHost.LoadScene(sceneName);
         EngineHost.RunSeconds(2.2f);
         return level;
@@ -77,6 +78,50 @@ public abstract class GameTest : EngineTest
     {
         InputHost.SetControl("<Mouse>/delta", new Vector2(yaw / 0.12f, -pitch / 0.12f));
         EngineHost.RunFrame();
+        EngineHost.RunFrame();
+    }
+
+    /// <summary>
+    /// Picks up what lies ahead through its close-up, as the player does.
+    /// </summary>
+    protected static void PickAhead()
+    {
+        Press("<Keyboard>/e");
+        Assert.True(UIHost.Click("ActionButton"));
+    }
+
+    /// <summary>
+    /// A picture to pick up on the player's left, at the given distance, with its close-up visual.
+    /// </summary>
+    protected static void PictureOnTheLeft(GameScenes.Level level, string itemId, float distance)
+    {
+        var picture = GameScenes.Box(null, itemId, new Vector3(-distance, 1.6f, 0f), new Vector3(0.1f, 0.3f, 0.3f)).AddComponent<PickablePicture>();
+        GameScenes.Set(picture, "_itemId", itemId);
+        GameScenes.Set(picture, "_inspectionVisual", GameScenes.Child(level.Prefabs, itemId + "Visual"));
+    }
+
+    /// <summary>
+    /// Puts the mouse over a world point as the main camera sees it (1920x1080, fov 60).
+    /// </summary>
+    protected static void PointAt(Vector3 world)
+    {
+        Transform camera = Camera.main.transform;
+        Vector3 local = Quaternion.Inverse(camera.rotation) * (world - camera.position);
+        float half = Mathf.Tan(30f * Mathf.Deg2Rad);
+        InputHost.SetControl("<Mouse>/position", new Vector2((local.x / local.z / half / (16f / 9f) + 1f) * 960f, (local.y / local.z / half + 1f) * 540f));
+    }
+
+    /// <summary>
+    /// Presses over one world point, moves to another and releases.
+    /// </summary>
+    protected static void Drag(Vector3 from, Vector3 to)
+    {
+        PointAt(from);
+        InputHost.SetControl("<Mouse>/leftButton", 1f);
+        EngineHost.RunFrame();
+        PointAt(to);
+        EngineHost.RunFrame();
+        InputHost.SetControl("<Mouse>/leftButton", 0f);
         EngineHost.RunFrame();
     }
 

@@ -20,7 +20,7 @@ public class LevelTests : GameTest
             level = GameScenes.BuildLevel("MainMenu");
             door = GameScenes.Box(null, "Door", new Vector3(0f, 1f, 6f), Vector3.one).AddComponent<RoomDoor>();
         });
-        EngineHost.LoadScene("Boot");
+        FrameworkKit.StartGlobal(GameScenes.BuildFramework);
         EngineHost.LoadScene(scene);
         EngineHost.RunSeconds(1f);
 

@@ -32,10 +32,10 @@ public class LivingRoomTests : GameTest
 
         Press("<Keyboard>/e");
         Transform preview = Find("PictureVisual_1(Clone)").transform;
-        Point(new Vector2(900f, 500f));
+        InputHost.SetControl("<Mouse>/position", new Vector2(900f, 500f));
         InputHost.SetControl("<Mouse>/leftButton", 1f);
         EngineHost.RunFrame();
-        Point(new Vector2(1000f, 500f));
+        InputHost.SetControl("<Mouse>/position", new Vector2(1000f, 500f));
         EngineHost.RunFrame();
         InputHost.SetControl("<Mouse>/leftButton", 0f);
         Assert.Equal(35f, Quaternion.Angle(Quaternion.identity, preview.localRotation), 1);
@@ -122,12 +122,6 @@ public class LivingRoomTests : GameTest
         Assert.Equal(0f, Vector3.Distance(new Vector3(2.9f, 0.825f, 0.45f), painting.position), 2);
     }
 
-    private static void PickAhead()
-    {
-        Press("<Keyboard>/e");
-        Assert.True(UIHost.Click("ActionButton"));
-    }
-
     /// <summary>
     /// 1.2 s at 3.5 m/s: 4.2 m, in reach of the door from the start, or back.
     /// </summary>
@@ -137,29 +131,5 @@ public class LivingRoomTests : GameTest
         EngineHost.RunSeconds(1.2f);
         InputHost.SetControl(key, 0f);
         EngineHost.RunFrame();
-    }
-
-    private static void Point(Vector2 screen) => InputHost.SetControl("<Mouse>/position", screen);
-
-    /// <summary>
-    /// Presses over one world point, moves to another and releases, as seen by the main camera.
-    /// </summary>
-    private static void Drag(Vector3 from, Vector3 to)
-    {
-        Point(ToScreen(from));
-        InputHost.SetControl("<Mouse>/leftButton", 1f);
-        EngineHost.RunFrame();
-        Point(ToScreen(to));
-        EngineHost.RunFrame();
-        InputHost.SetControl("<Mouse>/leftButton", 0f);
-        EngineHost.RunFrame();
-    }
-
-    private static Vector2 ToScreen(Vector3 world)
-    {
-        Transform camera = Camera.main.transform;
-        Vector3 local = Quaternion.Inverse(camera.rotation) * (world - camera.position);
-        float half = Mathf.Tan(30f * Mathf.Deg2Rad);
-        return new Vector2((local.x / local.z / half / (16f / 9f) + 1f) * 960f, (local.y / local.z / half + 1f) * 540f);
     }
 }

@@ -21,18 +21,11 @@ public class InputTests : EngineTest
 {
     private static void Press(string path, float value = 1f) => InputHost.SetControl(path, value);
 
-    private static IInputService StartGlobal()
-    {
-        EngineHost.RegisterScene("Startup", GameScenes.BuildFramework);
-        EngineHost.LoadScene("Startup");
-        EngineHost.RunFrame();
-        return GlobalFrameworkBootstrapper.Instance.Context.GetService<IInputService>();
-    }
-
     [Fact]
     public void InputRootServesProfilesFrameValuesQueriesAndRebinding()
     {
-        IInputService input = StartGlobal();
+        FrameworkKit.StartGlobal(GameScenes.BuildFramework);
+        IInputService input = FrameworkKit.Service<IInputService>();
         input.SetProfile("FirstPerson");
         Assert.Equal(InputBackend.NewInputSystem, input.Backend);
         foreach (string key in new[] { "<Keyboard>/w", "<Keyboard>/d", "<Keyboard>/space", "<Keyboard>/leftShift", "<Keyboard>/E" })
