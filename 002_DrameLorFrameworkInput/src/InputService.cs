@@ -5,14 +5,11 @@ using UnityEngine;
 namespace DrameLor.Framework.Input
 {
     /// <summary>
-    /// The game's input facade over one provider, the NewInputProvider in the shipped game. The
-    /// gameplay values are read once per frame, so every reader in a frame sees the same ones.
+    /// The game's input facade over one provider, the NewInputProvider in the shipped game.
     /// </summary>
     public sealed class InputService : IInputService
     {
         private readonly IInputProvider _provider;
-        private InputFrame _frame;
-        private int _frameCount = -1;
 
         public InputService(IInputProvider provider)
         {
@@ -25,25 +22,11 @@ namespace DrameLor.Framework.Input
         public InputBackend Backend { get; }
         public bool IsActive => _provider.IsActive;
         public bool IsRebinding => _provider.IsRebinding;
-        public Vector2 Move => Current.Move;
-        public Vector2 Look => Current.Look;
-        public bool JumpPressed => Current.Jump;
-        public bool SprintHeld => Current.Sprint;
-        public bool InteractPressed => Current.Interact;
-
-        private InputFrame Current
-        {
-            get
-            {
-                if (_frameCount != Time.frameCount)
-                {
-                    _frame = _provider.ReadFrame();
-                    _frameCount = Time.frameCount;
-                }
-
-                return _frame;
-            }
-        }
+        public Vector2 Move => _provider.ReadFrame().Move;
+        public Vector2 Look => _provider.ReadFrame().Look;
+        public bool JumpPressed => _provider.ReadFrame().Jump;
+        public bool SprintHeld => _provider.ReadFrame().Sprint;
+        public bool InteractPressed => _provider.ReadFrame().Interact;
 
         /// <summary>
         /// UIOnly is no map: it deactivates the provider, so gameplay reads nothing until another
@@ -62,20 +45,10 @@ namespace DrameLor.Framework.Input
             }
 
             ProfileName = profileName;
-            ForgetFrame();
         }
 
-        public void Activate()
-        {
-            _provider.Activate();
-            ForgetFrame();
-        }
-
-        public void Deactivate()
-        {
-            _provider.Deactivate();
-            ForgetFrame();
-        }
+        public void Activate() => _provider.Activate();
+        public void Deactivate() => _provider.Deactivate();
 
         public bool HasAction(string actionName) => _provider.HasAction(actionName);
         public T ReadValue<T>(string actionName) where T : struct => _provider.ReadValue<T>(actionName);
@@ -90,10 +63,5 @@ namespace DrameLor.Framework.Input
         public void CancelRebind() => _provider.CancelRebind();
         public void ResetBinding(string actionName, int bindingIndex) => _provider.ResetBinding(actionName, bindingIndex);
         public void Dispose() => _provider.Dispose();
-
-        /// <summary>
-        /// A switch within a frame must not leave the old profile's values in use for the rest of it.
-        /// </summary>
-        private void ForgetFrame() => _frameCount = -1;
     }
 }

@@ -138,7 +138,6 @@ public class SceneTests : EngineTest
         SceneTransitionResult overlap = Done(service.LoadSceneAsync("Level"));
 
         Assert.Contains("already in progress", overlap.Error.Message);
-        AssertLogged("already in progress");
         Assert.False(Done(load).Success);
         AssertLogged("FrameworkBootstrapper not found in 'Empty'");
         Assert.Equal(SceneTransitionState.Failed, service.State);

@@ -21,14 +21,14 @@ namespace DrameLor.Framework.Core.SceneManagement
             string sceneName,
             CancellationToken cancellationToken = default)
         {
-            // An overlapping call fails at once, logged, and leaves State and the running
-            // transition's flag untouched.
+            // An overlapping call fails at once and leaves State and the running transition's flag
+            // untouched.
             if (_isTransitioning)
             {
-                var overlap = new InvalidOperationException(
-                    "A scene transition is already in progress.");
-                Debug.LogException(overlap);
-                return SceneTransitionResult.Failed(sceneName, overlap);
+                return SceneTransitionResult.Failed(
+                    sceneName,
+                    new InvalidOperationException(
+                        "A scene transition is already in progress."));
             }
 
             // Set before validation so that the finally block clears it even when validation
