@@ -73,7 +73,7 @@ namespace UnityEngine.InputSystem
         {
             int frame = Time.frameCount;
 
-            if (!enabled || _map.enabledFrame >= frame)
+            if (!enabled || _map._enabledFrame >= frame)
                 return false;
 
             return IsActuated(frame) == pressed && IsActuated(frame - 1) != pressed;

@@ -15,7 +15,7 @@ namespace UnityEngine.InputSystem
         /// <summary>
         /// The frame count when the map was last enabled, so presses before it are not reported.
         /// </summary>
-        internal int enabledFrame;
+        internal int _enabledFrame;
 
         internal InputActionMap(string name, List<InputAction> actions)
         {
@@ -28,7 +28,6 @@ namespace UnityEngine.InputSystem
 
         public string name { get; }
         public bool enabled { get; private set; }
-        public IReadOnlyList<InputAction> actions => _actions;
 
         public InputAction FindAction(string actionNameOrId, bool throwIfNotFound = false)
         {
@@ -46,7 +45,7 @@ namespace UnityEngine.InputSystem
                 return;
 
             enabled = true;
-            enabledFrame = Time.frameCount;
+            _enabledFrame = Time.frameCount;
         }
 
         public void Disable() => enabled = false;

@@ -39,7 +39,7 @@ internal static class FrameworkKit
         var global = new GameObject("Framework", typeof(GlobalFrameworkBootstrapper));
 
         foreach (Type type in roots)
-            new GameObject(type.Name, type).transform.SetParent(global.transform);
+            GameScenes.Child(global, type.Name, type);
 
         return global;
     }

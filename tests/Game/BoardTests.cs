@@ -20,7 +20,7 @@ public class BoardTests : GameTest
 
         Press("<Keyboard>/e");
         EngineHost.RunSeconds(0.6f);
-        Assert.Equal(180f, Quaternion.Angle(Quaternion.identity, items[1].transform.localRotation), 1);
+        Assert.Equal(-Vector3.forward, items[1].transform.localRotation * Vector3.forward, new Near());
         Assert.Single(Sounds, "sfx_turnPhoto");
 
         Drag(items[1].transform.position, new Vector3(0.6f, 1.4f, 1.9f));
@@ -40,13 +40,13 @@ public class BoardTests : GameTest
         Press("<Keyboard>/e");
         Press("<Keyboard>/e");
         EngineHost.RunSeconds(0.6f);
-        Assert.Equal(180f, Quaternion.Angle(Quaternion.identity, photo.localRotation), 1);
+        Assert.Equal(-Vector3.forward, photo.localRotation * Vector3.forward, new Near());
 
         InputHost.SetControl("<Mouse>/leftButton", 1f);
         EngineHost.RunFrame();
         Press("<Keyboard>/e");
         EngineHost.RunSeconds(0.6f);
-        Assert.Equal(180f, Quaternion.Angle(Quaternion.identity, photo.localRotation), 1);
+        Assert.Equal(-Vector3.forward, photo.localRotation * Vector3.forward, new Near());
         Assert.Single(Sounds, "sfx_turnPhoto");
     }
 

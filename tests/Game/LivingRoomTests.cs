@@ -38,7 +38,7 @@ public class LivingRoomTests : GameTest
         InputHost.SetControl("<Mouse>/position", new Vector2(1000f, 500f));
         EngineHost.RunFrame();
         InputHost.SetControl("<Mouse>/leftButton", 0f);
-        Assert.Equal(35f, Quaternion.Angle(Quaternion.identity, preview.localRotation), 1);
+        Assert.Equal(0f, Vector3.Distance(Quaternion.AngleAxis(-35f, Vector3.up) * Vector3.forward, preview.localRotation * Vector3.forward), 2);
 
         Assert.True(UIHost.Click("ActionButton"));
         Assert.Equal(new List<string> { "picture_1" }, picked);

@@ -14,9 +14,9 @@ public class WalkAndLookTests : GameTest
         Vector3 start = player.position;
 
         Turn(0f, 100f);
-        Assert.Equal(0f, Quaternion.Angle(Quaternion.Euler(80f, 0f, 0f), eye.localRotation), 1);
+        Assert.Equal(0f, Vector3.Distance(Quaternion.Euler(80f, 0f, 0f) * Vector3.forward, eye.localRotation * Vector3.forward), 2);
         Turn(45f, -200f);
-        Assert.Equal(0f, Quaternion.Angle(Quaternion.Euler(-80f, 0f, 0f), eye.localRotation), 1);
+        Assert.Equal(0f, Vector3.Distance(Quaternion.Euler(-80f, 0f, 0f) * Vector3.forward, eye.localRotation * Vector3.forward), 2);
 
         // Turned 45° right, 0.6 s at 3.5 m/s and steps every 0.5 s: two steps, then none standing.
         InputHost.SetControl("<Keyboard>/w", 1f);

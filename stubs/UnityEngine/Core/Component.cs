@@ -13,12 +13,6 @@ namespace UnityEngine
 
         public Transform transform => _gameObject.transform;
 
-        public string tag
-        {
-            get => _gameObject.tag;
-            set => _gameObject.tag = value;
-        }
-
         internal override string GetName() => _gameObject != null ? _gameObject.name : base.GetName();
 
         internal override void SetName(string value)
@@ -30,8 +24,6 @@ namespace UnityEngine
         }
 
         public T GetComponent<T>() => _gameObject.GetComponent<T>();
-
-        public Component GetComponent(System.Type type) => _gameObject.GetComponent(type);
 
         public bool TryGetComponent<T>(out T component) => _gameObject.TryGetComponent(out component);
 

@@ -298,14 +298,6 @@ namespace UnityEngine
             _dontDestroyOnLoad.roots.Add(root);
         }
 
-        internal static IEnumerable<SceneData> LoadedScenes()
-        {
-            foreach (SceneData scene in _scenes)
-                yield return scene;
-
-            yield return _dontDestroyOnLoad;
-        }
-
         /// <summary>
         /// Sends Awake and OnEnable to what has become active and OnDisable to what has stopped
         /// being active, under the given object. Nothing is sent while a scene is being built.

@@ -23,8 +23,6 @@ namespace UnityEngine
     {
         public bool isDone { get; private set; }
 
-        public float progress => isDone ? 1f : 0f;
-
         internal void Complete() => isDone = true;
     }
 }
@@ -33,8 +31,7 @@ namespace UnityEngine.SceneManagement
 {
     public enum LoadSceneMode
     {
-        Single,
-        Additive
+        Single
     }
 
     public struct Scene

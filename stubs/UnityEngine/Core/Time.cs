@@ -35,7 +35,6 @@ namespace UnityEngine
     public enum LogType
     {
         Error,
-        Assert,
         Warning,
         Log,
         Exception
@@ -66,8 +65,7 @@ namespace UnityEngine
     public enum CursorLockMode
     {
         None,
-        Locked,
-        Confined
+        Locked
     }
 
     public static class Cursor
@@ -80,11 +78,7 @@ namespace UnityEngine
     {
         public static void Log(object message) => Write(LogType.Log, message);
 
-        public static void Log(object message, Object context) => Write(LogType.Log, message);
-
         public static void LogWarning(object message) => Write(LogType.Warning, message);
-
-        public static void LogWarning(object message, Object context) => Write(LogType.Warning, message);
 
         public static void LogError(object message) => Write(LogType.Error, message);
 
@@ -93,8 +87,6 @@ namespace UnityEngine
         public static void LogException(Exception exception) =>
             Write(LogType.Exception, exception == null ? "null" : $"{exception.GetType().Name}: {exception.Message}",
                 exception?.StackTrace);
-
-        public static void LogException(Exception exception, Object context) => LogException(exception);
 
         private static void Write(LogType type, object message, string stackTrace = "")
         {

@@ -1,16 +1,10 @@
-// Stand-in for the Unity engine (Transform, RectTransform, Space): written for this project, not
+// Stand-in for the Unity engine (Transform, RectTransform): written for this project, not
 // Unity's code.
 using System.Collections;
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum Space
-    {
-        World,
-        Self
-    }
-
     /// <summary>
     /// Pose relative to the parent; world values are composed through the parent chain.
     /// </summary>
@@ -32,8 +26,6 @@ namespace UnityEngine
         public Transform root => _parent == null ? this : _parent.root;
 
         public IEnumerator GetEnumerator() => new List<Transform>(_children).GetEnumerator();
-
-        public void SetParent(Transform newParent) => SetParent(newParent, true);
 
         public void SetParent(Transform newParent, bool worldPositionStays)
         {
@@ -82,14 +74,6 @@ namespace UnityEngine
             set => _localRotation = _parent == null ? value : Quaternion.Inverse(_parent.rotation) * value;
         }
 
-        public Vector3 eulerAngles
-        {
-            get => rotation.eulerAngles;
-            set => rotation = Quaternion.Euler(value);
-        }
-
-        public Vector3 lossyScale => _parent == null ? _localScale : Vector3.Scale(_parent.lossyScale, _localScale);
-
         public Vector3 right => rotation * Vector3.right;
 
         public Vector3 up => rotation * Vector3.up;
@@ -109,28 +93,7 @@ namespace UnityEngine
             return new Vector3(unrotated.x / _localScale.x, unrotated.y / _localScale.y, unrotated.z / _localScale.z);
         }
 
-        public void Rotate(Vector3 eulers) => Rotate(eulers, Space.Self);
-
-        public void Rotate(Vector3 eulers, Space relativeTo)
-        {
-            Quaternion turn = Quaternion.Euler(eulers);
-
-            if (relativeTo == Space.Self)
-                _localRotation = _localRotation * turn;
-            else
-                rotation = turn * rotation;
-        }
-
-        public Transform Find(string childName)
-        {
-            foreach (Transform child in _children)
-            {
-                if (child.name == childName)
-                    return child;
-            }
-
-            return null;
-        }
+        public void Rotate(Vector3 eulers) => _localRotation = _localRotation * Quaternion.Euler(eulers);
 
         internal void CopyPoseFrom(Transform other)
         {

@@ -6,19 +6,10 @@ namespace UnityEngine
 {
     public class ScriptableObject : Object
     {
-        public static T CreateInstance<T>() where T : ScriptableObject, new() => new T();
     }
 
     public class Texture2D : Object
     {
-        public int width { get; }
-        public int height { get; }
-
-        public Texture2D(int width, int height)
-        {
-            this.width = width;
-            this.height = height;
-        }
     }
 
     public class Material : Object
@@ -27,7 +18,6 @@ namespace UnityEngine
 
     public class MeshRenderer : Component
     {
-        public bool enabled { get; set; } = true;
         public Material[] sharedMaterials { get; set; } = new Material[0];
     }
 
@@ -45,7 +35,5 @@ namespace UnityEngine
         public bool isPlaying { get; private set; }
 
         public void Play() => isPlaying = true;
-
-        public void Stop() => isPlaying = false;
     }
 }

@@ -3,30 +3,16 @@ namespace UnityEngine
 {
     public struct Ray
     {
-        private Vector3 _origin;
-        private Vector3 _direction;
-
         public Ray(Vector3 origin, Vector3 direction)
         {
-            _origin = origin;
-            _direction = direction.normalized;
+            this.origin = origin;
+            this.direction = direction.normalized;
         }
 
-        public Vector3 origin
-        {
-            get { return _origin; }
-            set { _origin = value; }
-        }
+        public Vector3 origin { get; }
 
-        public Vector3 direction
-        {
-            get { return _direction; }
-            set { _direction = value.normalized; }
-        }
+        public Vector3 direction { get; }
 
-        public Vector3 GetPoint(float distance)
-        {
-            return _origin + _direction * distance;
-        }
+        public Vector3 GetPoint(float distance) => origin + direction * distance;
     }
 }
