@@ -13,7 +13,7 @@ namespace DrameLor.Framework.Input
 
         public InputService(IInputProvider provider)
         {
-            _provider = provider ?? throw new ArgumentNullException(nameof(provider));
+            _provider = provider;
             // Legacy is the only other backend the enum names.
             Backend = provider is NewInputProvider ? InputBackend.NewInputSystem : InputBackend.Legacy;
         }

@@ -18,23 +18,10 @@ namespace Cinemachine
         }
 
         /// <summary>
-        /// The live camera: the last enabled one that is still active and enabled, or null.
+        /// The live camera: the last one enabled, since a camera leaves the list when disabled or
+        /// destroyed; or null.
         /// </summary>
-        internal static CinemachineVirtualCamera Live
-        {
-            get
-            {
-                for (int i = _enabledOrder.Count - 1; i >= 0; i--)
-                {
-                    CinemachineVirtualCamera camera = _enabledOrder[i];
-
-                    if (camera != null && camera.isActiveAndEnabled)
-                        return camera;
-                }
-
-                return null;
-            }
-        }
+        internal static CinemachineVirtualCamera Live => _enabledOrder.Count > 0 ? _enabledOrder[^1] : null;
 
         private void OnEnable()
         {

@@ -50,7 +50,7 @@ namespace DG.Tweening
         {
             foreach (Tween tween in _tweens.ToArray())
             {
-                if (!tween._active || tween._sequence != null || tween._createdFrame == Time.frameCount)
+                if (!tween._active || tween._createdFrame == Time.frameCount)
                     continue;
 
                 tween.Advance(tween._isIndependentUpdate ? Time.unscaledDeltaTime : Time.deltaTime);
@@ -65,7 +65,6 @@ namespace DG.Tweening
                 tween.Kill();
 
             _tweens.Clear();
-            _updater = null;
         }
     }
 

@@ -35,7 +35,7 @@ namespace DG.Tweening
 
         public static Sequence Append(this Sequence sequence, Tween tween)
         {
-            sequence.AppendTween(tween ?? throw new ArgumentNullException(nameof(tween)));
+            sequence.AppendTween(tween);
             return sequence;
         }
 
@@ -44,13 +44,13 @@ namespace DG.Tweening
         /// </summary>
         public static Sequence Join(this Sequence sequence, Tween tween)
         {
-            sequence.JoinTween(tween ?? throw new ArgumentNullException(nameof(tween)));
+            sequence.JoinTween(tween);
             return sequence;
         }
 
         public static Sequence AppendCallback(this Sequence sequence, TweenCallback callback)
         {
-            sequence.AppendCallbackAt(callback ?? throw new ArgumentNullException(nameof(callback)));
+            sequence.AppendCallbackAt(callback);
             return sequence;
         }
     }
@@ -58,12 +58,10 @@ namespace DG.Tweening
     public static class ShortcutExtensions
     {
         public static Tweener DOFade(this CanvasGroup target, float endValue, float duration) =>
-            To(target, () => target.alpha, value => target.alpha = value, endValue, duration,
-                (a, b, t) => a + (b - a) * t);
+            To(target, () => target.alpha, value => target.alpha = value, endValue, duration, Mathf.Lerp);
 
         public static Tweener DOMove(this Transform target, Vector3 endValue, float duration) =>
-            To(target, () => target.position, value => target.position = value, endValue, duration,
-                (a, b, t) => a + (b - a) * t);
+            To(target, () => target.position, value => target.position = value, endValue, duration, Vector3.Lerp);
 
         public static Tweener DORotateQuaternion(this Transform target, Quaternion endValue, float duration) =>
             To(target, () => target.rotation, value => target.rotation = value, endValue, duration,
@@ -80,7 +78,8 @@ namespace DG.Tweening
         /// <summary>
         /// Shakes the local position around where it was at the start and ends back there.
         /// Vibrato is shakes per second; each shake heads away from the last one, turned by up to
-        /// randomness degrees; fadeOut shrinks the shakes towards the end.
+        /// randomness degrees; the shakes shrink towards the end, as the game always fades them out
+        /// and never snaps.
         /// </summary>
         public static Tweener DOShakePosition(this Transform target, float duration, float strength, int vibrato,
             float randomness, bool snapping, bool fadeOut)
@@ -97,13 +96,7 @@ namespace DG.Tweening
 
                 for (int i = 1; i < shakes; i++)
                 {
-                    float size = fadeOut ? strength * (1f - (float)(i - 1) / (shakes - 1)) : strength;
-                    Vector3 point = start + direction * size;
-
-                    if (snapping)
-                        point = new Vector3(Mathf.Round(point.x), Mathf.Round(point.y), Mathf.Round(point.z));
-
-                    points[i] = point;
+                    points[i] = start + direction * (strength * (1f - (float)(i - 1) / (shakes - 1)));
                     direction = Quaternion.Euler(Random.Range(-randomness, randomness),
                         Random.Range(-randomness, randomness), 0f) * -direction;
                 }

@@ -12,7 +12,6 @@ namespace DG.Tweening
     {
         private readonly List<Entry> _entries = new List<Entry>();
         private float _lastInsertTime;
-        private bool _started;
 
         internal Sequence() : base(0f, Ease.Linear)
         {
@@ -20,21 +19,9 @@ namespace DG.Tweening
 
         internal void Insert(float time, Tween tween, TweenCallback callback)
         {
-            if (_started)
-            {
-                Debug.LogWarning("DOTween: a sequence can't be changed after it has started.");
-                return;
-            }
-
             if (tween != null)
             {
-                if (!tween._active || tween._sequence != null)
-                {
-                    Debug.LogWarning("DOTween: only a live tween that is in no sequence can be added.");
-                    return;
-                }
-
-                tween._sequence = this;
+                // From now on the sequence drives the tween.
                 TweenManager.Remove(tween);
                 _duration = Mathf.Max(_duration, time + tween._duration);
             }
@@ -64,7 +51,6 @@ namespace DG.Tweening
 
         internal override bool Render(float time)
         {
-            _started = true;
             float position = _duration <= 0f || time >= _duration
                 ? _duration
                 : _duration * EaseCurve.Evaluate(_ease, time / _duration);

@@ -23,7 +23,6 @@ namespace DG.Tweening
         internal Ease _ease;
         internal bool _isIndependentUpdate;
         internal TweenCallback _onComplete;
-        internal Sequence _sequence;
         internal int _createdFrame;
         internal bool _active = true;
         private float _elapsed;

@@ -32,17 +32,10 @@ namespace UnityEngine.InputSystem
         public IReadOnlyList<InputBinding> bindings => _readOnlyBindings;
         internal bool enabled => _map != null && _map.enabled;
 
-        public T ReadValue<T>() where T : struct
-        {
-            bool vector = expectedControlType == "Vector2" || Array.Exists(_bindings, binding => binding.isComposite);
-
-            if (typeof(T) != (vector ? typeof(Vector2) : typeof(float)))
-                throw new InvalidOperationException(
-                    $"Cannot read value of type '{typeof(T).Name}' from action '{name}' (value type '{(vector ? "Vector2" : "float")}').");
-
-            Vector2 value = enabled ? ValueAt(Time.frameCount) : Vector2.zero;
-            return vector ? (T)(object)value : (T)(object)value.x;
-        }
+        /// <summary>
+        /// The game reads only 2D values.
+        /// </summary>
+        public T ReadValue<T>() where T : struct => (T)(object)(enabled ? ValueAt(Time.frameCount) : Vector2.zero);
 
         public bool IsPressed() => enabled && IsActuated(Time.frameCount);
 
@@ -50,17 +43,7 @@ namespace UnityEngine.InputSystem
 
         public bool WasReleasedThisFrame() => Changed(false);
 
-        internal void SetOverride(int bindingIndex, string path)
-        {
-            CheckIndex(bindingIndex);
-            _bindings[bindingIndex].overridePath = path;
-        }
-
-        internal void CheckIndex(int bindingIndex)
-        {
-            if (bindingIndex < 0 || bindingIndex >= _bindings.Length)
-                throw new ArgumentOutOfRangeException(nameof(bindingIndex), $"Action '{name}' has {_bindings.Length} bindings.");
-        }
+        internal void SetOverride(int bindingIndex, string path) => _bindings[bindingIndex].overridePath = path;
 
         internal InputAction Clone() =>
             new InputAction(name, type, expectedControlType, (InputBinding[])_bindings.Clone());

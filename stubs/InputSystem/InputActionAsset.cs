@@ -26,12 +26,9 @@ namespace UnityEngine.InputSystem
         /// </summary>
         public static InputActionAsset FromJson(string json)
         {
-            if (json == null)
-                throw new ArgumentNullException(nameof(json));
-
             using JsonDocument document = JsonDocument.Parse(json);
             JsonElement root = document.RootElement;
-            var asset = new InputActionAsset { name = Text(root, "name") ?? string.Empty };
+            var asset = new InputActionAsset { name = Text(root, "name") };
 
             foreach (JsonElement map in Items(root, "maps"))
             {

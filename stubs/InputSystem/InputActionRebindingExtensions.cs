@@ -17,7 +17,6 @@ namespace UnityEngine.InputSystem
         /// </summary>
         public static string GetBindingDisplayString(this InputAction action, int bindingIndex)
         {
-            action.CheckIndex(bindingIndex);
             IReadOnlyList<InputBinding> bindings = action.bindings;
 
             if (!bindings[bindingIndex].isComposite)
@@ -34,11 +33,8 @@ namespace UnityEngine.InputSystem
         public static void RemoveBindingOverride(this InputAction action, int bindingIndex) =>
             action.SetOverride(bindingIndex, null);
 
-        public static RebindingOperation PerformInteractiveRebinding(this InputAction action, int bindingIndex)
-        {
-            action.CheckIndex(bindingIndex);
-            return new RebindingOperation(action, bindingIndex);
-        }
+        public static RebindingOperation PerformInteractiveRebinding(this InputAction action, int bindingIndex) =>
+            new RebindingOperation(action, bindingIndex);
 
         /// <summary>
         /// Parts not of a 2D vector keep their order, after the known ones.
@@ -83,7 +79,6 @@ namespace UnityEngine.InputSystem
             private Action<RebindingOperation> _onComplete;
             private Action<RebindingOperation> _onCancel;
             private bool _started;
-            private bool _disposed;
 
             internal RebindingOperation(InputAction action, int bindingIndex)
             {
@@ -111,12 +106,6 @@ namespace UnityEngine.InputSystem
 
             public RebindingOperation Start()
             {
-                if (_disposed)
-                    throw new ObjectDisposedException(nameof(RebindingOperation));
-
-                if (_action.enabled)
-                    throw new InvalidOperationException($"Cannot rebind action '{_action.name}' while it is enabled.");
-
                 _started = true;
                 InputState.AddRebind(this);
                 return this;
@@ -131,11 +120,7 @@ namespace UnityEngine.InputSystem
                 _onCancel?.Invoke(this);
             }
 
-            public void Dispose()
-            {
-                Stop();
-                _disposed = true;
-            }
+            public void Dispose() => Stop();
 
             internal void OnControlPressed(string path)
             {

@@ -52,9 +52,6 @@ namespace UnityEngine.InputSystem
 
         internal static void Set(string path, Vector2 value, bool button)
         {
-            if (string.IsNullOrWhiteSpace(path))
-                throw new ArgumentException("Control path cannot be empty.", nameof(path));
-
             // Between frames the engine still reports the finished frame, so the value belongs to
             // the next one.
             int frame = Time.frameCount + 1;
@@ -94,11 +91,8 @@ namespace UnityEngine.InputSystem
             return !delta || frame == control.PreviousFrame ? control.PreviousValue : Vector2.zero;
         }
 
-        internal static void AddRebind(InputActionRebindingExtensions.RebindingOperation operation)
-        {
-            if (!_rebinds.Contains(operation))
-                _rebinds.Add(operation);
-        }
+        internal static void AddRebind(InputActionRebindingExtensions.RebindingOperation operation) =>
+            _rebinds.Add(operation);
 
         internal static void RemoveRebind(InputActionRebindingExtensions.RebindingOperation operation) =>
             _rebinds.Remove(operation);

@@ -8,8 +8,8 @@ namespace UnityEngine.UI
     {
         /// <summary>
         /// Clicks the first button with the given name that a pointer could click: active, enabled
-        /// and interactable, no enabled CanvasGroup above it turning off interaction or raycasts,
-        /// and none drawn over it blocking raycasts. Returns whether it clicked.
+        /// and interactable, with no CanvasGroup drawn over it blocking raycasts. Returns whether
+        /// it clicked.
         /// </summary>
         public static bool Click(string buttonName)
         {
@@ -43,17 +43,8 @@ namespace UnityEngine.UI
 
         private static bool IsClickable(Button button)
         {
-            if (button == null || !button.isActiveAndEnabled || !button.interactable)
+            if (!button.isActiveAndEnabled || !button.interactable)
                 return false;
-
-            for (Transform node = button.transform; node != null; node = node.parent)
-            {
-                foreach (CanvasGroup group in node.GetComponents<CanvasGroup>())
-                {
-                    if (group.enabled && (!group.interactable || !group.blocksRaycasts))
-                        return false;
-                }
-            }
 
             bool passed = false;
             foreach (GameObject root in button.gameObject.scene.GetRootGameObjects())

@@ -32,8 +32,6 @@ namespace UnityEngine
         /// <summary>
         /// Halfway values go to the even neighbour, as in Unity.
         /// </summary>
-        public static float Round(float f) => MathF.Round(f);
-
         public static int RoundToInt(float f) => (int)MathF.Round(f);
 
         public static int FloorToInt(float f) => (int)MathF.Floor(f);
