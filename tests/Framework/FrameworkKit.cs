@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Threading;
 using System.Threading.Tasks;
@@ -31,26 +30,13 @@ internal static class FrameworkKit
         };
     }
 
-    /// <summary>
-    /// Builds the persistent framework object with one child per root type (call inside a scene builder).
-    /// </summary>
-    public static GameObject Global(params Type[] roots)
-    {
-        var global = new GameObject("Framework", typeof(GlobalFrameworkBootstrapper));
-
-        foreach (Type type in roots)
-            GameScenes.Child(global, type.Name, type);
-
-        return global;
-    }
-
     public static void Load(string scene, Action build)
     {
         EngineHost.RegisterScene(scene, build);
         EngineHost.LoadScene(scene);
     }
 
-    public static GlobalFrameworkBootstrapper StartGlobal(params Type[] roots) => StartGlobal(() => Global(roots));
+    public static GlobalFrameworkBootstrapper StartGlobal(params Type[] roots) => StartGlobal(() => GameScenes.Framework(roots));
 
     /// <summary>
     /// Loads a startup scene that builds the persistent framework, and runs its first frame.
@@ -64,9 +50,9 @@ internal static class FrameworkKit
 
     public static T Service<T>() where T : class => GlobalFrameworkBootstrapper.Instance.Context.GetService<T>();
 
-    public static void Pump(Func<bool> done, int maxFrames = 300)
+    public static void Pump(Func<bool> done)
     {
-        for (int i = 0; i < maxFrames && !done(); i++)
+        for (int i = 0; i < 300 && !done(); i++)
             EngineHost.RunFrame();
 
         Assert.True(done());
@@ -81,8 +67,8 @@ internal static class FrameworkKit
         return task.Result;
     }
 
-    public static void AssertLogged(string fragment, LogType type = LogType.Exception) =>
-        Assert.Contains(Logs, log => log.Type == type && log.Text.Contains(fragment));
+    public static void AssertLogged(string fragment) =>
+        Assert.Contains(Logs, log => log.Type == LogType.Exception && log.Text.Contains(fragment));
 }
 
 /// <summary>

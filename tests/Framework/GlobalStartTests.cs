@@ -5,7 +5,6 @@ using DrameLor.Framework.Core.Logging;
 using DrameLor.Framework.Core.SceneManagement;
 using DrameLor.Framework.Core.Time;
 using DrameLor.Framework.Input;
-using UnityEngine;
 using Xunit;
 
 public class GlobalStartTests : EngineTest

@@ -19,7 +19,7 @@ public class SceneTests : EngineTest
         EngineHost.RegisterScene("MainMenu", () => new GameObject("Menu"));
         Load("Startup", () =>
         {
-            Global(typeof(EventBusRoot));
+            GameScenes.Framework(typeof(EventBusRoot));
             group = new GameObject("Logo").AddComponent<CanvasGroup>();
             var logos = new GameObject("Logos").AddComponent<StartupLogoSequence>();
             GameScenes.Set(logos, "_splashes", new[] { new StartupSplash { CanvasGroup = group, FadeInDuration = 0.2f, DisplayDuration = 0.2f, FadeOutDuration = 0.2f } });
@@ -60,7 +60,7 @@ public class SceneTests : EngineTest
         Load("Startup", () =>
         {
             if (brokenGlobal)
-                Global(typeof(CycleA), typeof(CycleB));
+                GameScenes.Framework(typeof(CycleA), typeof(CycleB));
 
             new GameObject("Startup").AddComponent<GameStartup>();
         });

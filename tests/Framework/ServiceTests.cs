@@ -130,20 +130,18 @@ public class ServiceTests : EngineTest
     [Fact]
     public void AudioFromRootLoopsMusicUntilStoppedAtInspectorVolumes()
     {
-        AudioRoot root = null;
-        Load("Startup", () =>
+        StartGlobal(() =>
         {
-            root = Global(typeof(AudioRoot)).GetComponentInChildren<AudioRoot>();
+            var root = GameScenes.Framework(typeof(AudioRoot)).GetComponentInChildren<AudioRoot>();
             GameScenes.Set(root, "_masterVolume", 0.5f);
             GameScenes.Set(root, "_musicVolume", 0.8f);
             GameScenes.Set(root, "_sfxVolume", 0.6f);
         });
-        EngineHost.RunFrame();
         var audio = Service<IAudioService>();
         var started = new List<(AudioSource Source, AudioClip Clip)>();
         EngineHost.SoundStarted += (source, clip) => started.Add((source, clip));
-        AudioClip music = Clip("music");
-        AudioClip click = Clip("click");
+        AudioClip music = GameScenes.Clip("music");
+        AudioClip click = GameScenes.Clip("click");
 
         audio.PlayMusic(music);
         audio.PlaySfx(click);
@@ -166,10 +164,10 @@ public class ServiceTests : EngineTest
         EngineHost.SoundStarted += (source, _) => started.Add(source);
 
         for (int i = 0; i < 3; i++)
-            audio.PlaySfx(Clip("hit"));
+            audio.PlaySfx(GameScenes.Clip("hit"));
 
         EngineHost.RunSeconds(1.5f);
-        audio.PlaySfx(Clip("hit"));
+        audio.PlaySfx(GameScenes.Clip("hit"));
         audio.SetMasterVolume(1.5f);
         audio.SetSfxVolume(0.5f);
         audio.SetMusicVolume(-1f);
@@ -187,8 +185,6 @@ public class ServiceTests : EngineTest
     {
         Assert.Equal("DrameLor Unity Framework v0.5.0", FrameworkInfo.GetInfo());
     }
-
-    private static AudioClip Clip(string name) => AudioClip.Create(name, 44100, 1, 44100, false);
 
     private class BasePing
     {

@@ -7,7 +7,7 @@ public class BoilerTests : GameTest
     [Fact]
     public void TheViewOpensWithItsCameraCommentsOnceAndExitReturns()
     {
-        StartLevel("Level_4_Boiler", level =>
+        GameScenes.Level level = StartLevel("Level_4_Boiler", level =>
         {
             var boiler = GameScenes.Box(null, "Boiler", new Vector3(0f, 1.2f, 2f), new Vector3(1f, 2.4f, 1f)).AddComponent<Boiler>();
             var camera = new GameObject("BoilerCamera", typeof(CinemachineVirtualCamera));
@@ -21,7 +21,7 @@ public class BoilerTests : GameTest
             GameScenes.Set(level.RoomRoot, "_boilerController", controller);
         });
         Transform view = Camera.main.transform;
-        Player player = Find("Player").GetComponent<Player>();
+        Player player = level.Player;
 
         Press("<Keyboard>/e");
         Assert.Equal(new Vector3(0f, 1.5f, 1f), view.position);

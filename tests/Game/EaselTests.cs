@@ -1,6 +1,5 @@
 using Cinemachine;
 using UnityEngine;
-using UnityEngine.InputSystem;
 using Xunit;
 
 public class EaselTests : GameTest
@@ -102,7 +101,7 @@ public class EaselTests : GameTest
         {
             ("_easelCamera", camera), ("_pieces", _pieces), ("_easelSurface", surface.transform), ("_controller", drag),
             ("_fallAnimation", fall), ("_fallVisual", fallen), ("_bedModel", GameScenes.Child(null, "Bed")), ("_door", _door),
-            ("_interactionText", "Собрать картину"), ("_needComment", true), ("_commentIndex", 7)
+            ("_needComment", true), ("_commentIndex", 7)
         };
         foreach ((string field, object value) in fields)
             GameScenes.Set(_easel, field, value);

@@ -34,7 +34,7 @@ public class EndingTests : GameTest
     [InlineData("Final_2", "sfx_finakTwo")]
     public void TheFinalDoorPlaysItsEndingSoundAndFadesToTheEnding(string ending, string sound)
     {
-        EngineHost.RegisterScene(ending, () => BuildEnding("MainMenu"));
+        EngineHost.RegisterScene(ending, BuildEnding);
         GameScenes.Level level = StartLevel("Level_5_FinalFloor",
             _ => GameScenes.Set(Ahead<FinalDoor>("FinalDoor", new Vector3(0f, 1f, 1.5f)), "_endingSceneName", ending));
 
@@ -51,10 +51,7 @@ public class EndingTests : GameTest
     [Fact]
     public void TheEndingFadesOutWaitsFadesInAndLoadsTheNextScene()
     {
-        EngineHost.RegisterScene("MainMenu", GameScenes.BuildMainMenu);
-        EngineHost.RegisterScene("Final_1", () => BuildEnding("MainMenu"));
-        FrameworkKit.StartGlobal(GameScenes.BuildFramework);
-        EngineHost.LoadScene("Final_1");
+        LoadScene("Final_1", BuildEnding);
         EngineHost.RunFrame();
         CanvasGroup fade = Find("EndingFade").GetComponent<CanvasGroup>();
 
@@ -101,23 +98,23 @@ public class EndingTests : GameTest
 
         Assert.Equal("Level_2_Bedroom", Active);
         // Logged once by the transition service and once by the level.
-        Assert.Equal(2, Logs.FindAll(log => log.Contains("'Missing' is not available")).Count);
+        Assert.Equal(2, FrameworkKit.Logs.FindAll(log => log.Text.Contains("'Missing' is not available")).Count);
     }
 
     private static T Ahead<T>(string name, Vector3 position) where T : Component =>
         GameScenes.Box(null, name, position, new Vector3(1f, 2f, 0.2f)).AddComponent<T>();
 
     /// <summary>
-    /// An ending scene: its framework, the FinalRoot with fade, panel, sound and the scene after.
+    /// An ending scene: its framework, the FinalRoot with fade, panel, sound and MainMenu after it.
     /// </summary>
-    private static void BuildEnding(string nextScene)
+    private static void BuildEnding()
     {
         new GameObject("SceneFramework", typeof(FrameworkBootstrapper));
         var root = new GameObject("FinalRoot", typeof(FinalRoot), typeof(AudioSource)).GetComponent<FinalRoot>();
         GameScenes.Set(root, "_fade", new GameObject("EndingFade", typeof(ScreenFade)).GetComponent<ScreenFade>());
         GameScenes.Set(root, "_finalPanel", new GameObject("FinalPanel", typeof(FinalPanel)).GetComponent<FinalPanel>());
         GameScenes.Set(root, "_sound_1", GameScenes.Clip("sfx_ending"));
-        GameScenes.Set(root, "_nextSceneName", nextScene);
+        GameScenes.Set(root, "_nextSceneName", "MainMenu");
         GameScenes.Set(root, "_source", root.GetComponent<AudioSource>());
     }
 }

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.InputSystem;
 using UnityEngine.SceneManagement;
@@ -10,52 +9,45 @@ using Xunit;
 /// <summary>
 /// Runs the game as the example does: the persistent framework, then a level scene built by the
 /// example's builders, input through the device stand-in and frames through the loop. Records
-/// the sounds started and the log.
+/// the sounds started.
 /// </summary>
 public abstract class GameTest : EngineTest
 {
     protected readonly List<string> Sounds = new List<string>();
-    protected readonly List<string> Logs = new List<string>();
 
     protected GameTest()
     {
         EngineHost.SoundStarted += OnSound;
-        Application.logMessageReceived += OnLog;
     }
 
     public override void Dispose()
     {
         EngineHost.SoundStarted -= OnSound;
-        Application.logMessageReceived -= OnLog;
         base.Dispose();
     }
 
     private void OnSound(AudioSource source, AudioClip clip) => Sounds.Add(clip.name);
 
-    private void OnLog(string condition, string stackTrace, LogType type) => Logs.Add(condition);
+    /// <summary>
+    /// Loads the framework, then the scene the builder makes; MainMenu is there to go back to.
+    /// </summary>
+    protected static void LoadScene(string sceneName, Action build)
+    {
+        EngineHost.RegisterScene("MainMenu", GameScenes.BuildMainMenu);
+        EngineHost.RegisterScene(sceneName, build);
+        FrameworkKit.StartGlobal(GameScenes.BuildFramework);
+        EngineHost.LoadScene(sceneName);
+    }
 
     /// <summary>
-    /// Loads the framework, then the level, and runs until its opening fade has ended. Without a
-    /// furnish action the level is the example's living room.
+    /// Loads a level and runs until its opening fade has ended. Without a furnish action the level
+    /// is furnished as the example's living room.
     /// </summary>
-    protected GameScenes.Level StartLevel(string sceneName = "Level_1_LivingRoom", Action<GameScenes.Level> furnish = null,
+    protected static GameScenes.Level StartLevel(string sceneName = "Level_1_LivingRoom", Action<GameScenes.Level> furnish = null,
         string nextLevel = "MainMenu")
     {
         GameScenes.Level level = null;
-        EngineHost.RegisterScene("MainMenu", GameScenes.BuildMainMenu);
-        EngineHost.RegisterScene(sceneName, () =>
-        {
-            if (furnish == null)
-            {
-                GameScenes.BuildLivingRoom();
-                return;
-            }
-
-            level = GameScenes.BuildLevel(nextLevel);
-            furnish(level);
-        });
-        FrameworkKit.StartGlobal(GameScenes.BuildFramework);
-        EngineHost.LoadScene(sceneName);
+        LoadScene(sceneName, () => (furnish ?? GameScenes.FurnishLivingRoom)(level = GameScenes.BuildLevel(nextLevel)));
         EngineHost.RunSeconds(2.2f);
         return level;
     }
@@ -140,17 +132,5 @@ public abstract class GameTest : EngineTest
         }
 
         throw new ArgumentException($"No object '{name}' in the scene.");
-    }
-
-    protected static T Get<T>(object target, string field)
-    {
-        for (Type type = target.GetType(); type != null; type = type.BaseType)
-        {
-            FieldInfo info = type.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-            if (info != null)
-                return (T)info.GetValue(target);
-        }
-
-        throw new MissingFieldException(target.GetType().Name, field);
     }
 }

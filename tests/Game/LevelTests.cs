@@ -15,17 +15,15 @@ public class LevelTests : GameTest
     {
         GameScenes.Level level = null;
         RoomDoor door = null;
-        EngineHost.RegisterScene(scene, () =>
+        LoadScene(scene, () =>
         {
             level = GameScenes.BuildLevel("MainMenu");
             door = GameScenes.Box(null, "Door", new Vector3(0f, 1f, 6f), Vector3.one).AddComponent<RoomDoor>();
         });
-        FrameworkKit.StartGlobal(GameScenes.BuildFramework);
-        EngineHost.LoadScene(scene);
         EngineHost.RunSeconds(1f);
 
         Assert.NotNull(level.Player.Controller);
-        Assert.NotNull(Get<RoomRoot>(door, "_root"));
+        Assert.Same(level.RoomRoot, GameScenes.Field(door, "_root").GetValue(door));
         Assert.False(Find("ItemIcon").activeSelf);
         Assert.False(Find("InspectionPanel").activeSelf);
         Assert.True(Find("Crosshair").activeSelf);

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using DrameLor.Framework.Core.Events;
-using DrameLor.Framework.Core.Lifecycle;
 using UnityEngine;
 using UnityEngine.InputSystem;
 using UnityEngine.SceneManagement;
@@ -13,11 +12,9 @@ public class LivingRoomTests : GameTest
     [Fact]
     public void PictureCloseUpTurnsLeavesAndPicksUp()
     {
-        StartLevel();
+        PlayerRoot root = StartLevel().PlayerRoot;
         var picked = new List<string>();
-        GlobalFrameworkBootstrapper.Instance.Context.GetService<IEventBus>()
-            .Subscribe<ItemPickUpEvent>(e => picked.Add(e.PickupItem.ItemId));
-        PlayerRoot root = Find("PlayerRoot").GetComponent<PlayerRoot>();
+        FrameworkKit.Service<IEventBus>().Subscribe<ItemPickUpEvent>(e => picked.Add(e.PickupItem.ItemId));
 
         Press("<Keyboard>/e");
         Assert.Equal("ItemInspection", root.InputService.ProfileName);
@@ -51,7 +48,7 @@ public class LivingRoomTests : GameTest
     [Fact]
     public void PaintingsOnTheTableFreeTheCarpetKeyAndDoor()
     {
-        StartLevel();
+        GameScenes.Level level = StartLevel();
         PickAhead();
         Assert.True(Find("Painting_1").activeSelf);
         Assert.Contains("sfx_paper", Sounds);
@@ -72,7 +69,7 @@ public class LivingRoomTests : GameTest
         Turn(180f, 25f);
         Press("<Keyboard>/e");
         Assert.Equal(Find("TableCamera").transform.position, Camera.main.transform.position);
-        Assert.Equal("Inspection", Find("PlayerRoot").GetComponent<PlayerRoot>().InputService.ProfileName);
+        Assert.Equal("Inspection", level.PlayerRoot.InputService.ProfileName);
         Transform painting = Find("Painting_1").transform;
         Drag(painting.position, new Vector3(2f, 0.825f, 0.3f));
         Assert.Equal(0f, Vector3.Distance(new Vector3(2f, 0.825f, 0.3f), painting.position), 2);

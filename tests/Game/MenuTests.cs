@@ -26,7 +26,7 @@ public class MenuTests : EngineTest
         EngineHost.RunSeconds(2f);
 
         Assert.Equal("Level_1_LivingRoom", SceneManager.GetActiveScene().name);
-        var transition = GlobalFrameworkBootstrapper.Instance.Context.GetService<SceneTransitionService>();
+        var transition = FrameworkKit.Service<SceneTransitionService>();
         Assert.Equal(SceneTransitionState.Completed, transition.State);
         Assert.True(Object.FindAnyObjectByType<FrameworkBootstrapper>().IsReady);
     }

@@ -8,8 +8,7 @@ public class WalkAndLookTests : GameTest
     [Fact]
     public void WalkingWithWMovesThePlayerAndPlaysSteps()
     {
-        StartLevel();
-        Transform player = Find("Player").transform;
+        Transform player = StartLevel().Player.transform;
         Transform eye = Find("PlayerCamera").transform;
         Vector3 start = player.position;
 
@@ -57,8 +56,7 @@ public class WalkAndLookTests : GameTest
     [Fact]
     public void DeactivatingThePlayerClearsThePromptAndOutline()
     {
-        StartLevel();
-        Find("PlayerRoot").GetComponent<PlayerRoot>().TogglePlayerActivation(false);
+        StartLevel().PlayerRoot.TogglePlayerActivation(false);
         EngineHost.RunFrame();
 
         Assert.False(Find("PromptPanel").activeSelf);

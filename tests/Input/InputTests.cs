@@ -1,25 +1,16 @@
 using System;
-using DrameLor.Framework.Core.Lifecycle;
 using DrameLor.Framework.Input;
 using DrameLor.Framework.Input.Providers;
 using UnityEngine;
 using UnityEngine.InputSystem;
 using Xunit;
 
-/// <summary>
-/// The game's profiles, as the scene sets them on InputRoot.
-/// </summary>
-internal static class GameInput
-{
-    public static InputActionAsset Load() => GameScenes.LoadActions();
-
-    public static InputProfileConfig Profile(string name, string map = null) =>
-        new InputProfileConfig { ProfileName = name, ActionMapName = map ?? name };
-}
-
 public class InputTests : EngineTest
 {
     private static void Press(string path, float value = 1f) => InputHost.SetControl(path, value);
+
+    private static InputProfileConfig Profile(string name, string map = null) =>
+        new InputProfileConfig { ProfileName = name, ActionMapName = map ?? name };
 
     [Fact]
     public void InputRootServesProfilesFrameValuesQueriesAndRebinding()
@@ -82,11 +73,11 @@ public class InputTests : EngineTest
     [Fact]
     public void ProviderRejectsReservedDuplicateAndUnmappedProfiles()
     {
-        InputActionAsset asset = GameInput.Load();
-        Assert.Throws<ArgumentException>(() => new NewInputProvider(asset, new[] { GameInput.Profile("UIOnly", "FirstPerson") }));
-        Assert.Throws<ArgumentException>(() => new NewInputProvider(asset, new[] { GameInput.Profile("FirstPerson"), GameInput.Profile("FirstPerson", "Inspection") }));
-        Assert.Throws<ArgumentException>(() => new NewInputProvider(asset, new[] { GameInput.Profile("Menu") }));
-        var provider = new NewInputProvider(asset, new[] { GameInput.Profile("FirstPerson") });
+        InputActionAsset asset = GameScenes.LoadActions();
+        Assert.Throws<ArgumentException>(() => new NewInputProvider(asset, new[] { Profile("UIOnly", "FirstPerson") }));
+        Assert.Throws<ArgumentException>(() => new NewInputProvider(asset, new[] { Profile("FirstPerson"), Profile("FirstPerson", "Inspection") }));
+        Assert.Throws<ArgumentException>(() => new NewInputProvider(asset, new[] { Profile("Menu") }));
+        var provider = new NewInputProvider(asset, new[] { Profile("FirstPerson") });
         Assert.Throws<InvalidOperationException>(() => provider.SetProfile("Inspection"));
     }
 
@@ -98,7 +89,7 @@ public class InputTests : EngineTest
               {"name":"Good","actions":[{"name":"Jump","type":"Button"}],"bindings":[{"path":"<Keyboard>/space","action":"Jump"}]},
               {"name":"Bad","actions":[{"name":"Jump","type":"Value","expectedControlType":"Axis"}],"bindings":[]}]}
             """);
-        var provider = new NewInputProvider(asset, new[] { GameInput.Profile("Good"), GameInput.Profile("Bad") });
+        var provider = new NewInputProvider(asset, new[] { Profile("Good"), Profile("Bad") });
         provider.SetProfile("Good");
         provider.Activate();
         Assert.Throws<InvalidOperationException>(() => provider.SetProfile("Bad"));
@@ -110,7 +101,7 @@ public class InputTests : EngineTest
     [Fact]
     public void CompositeHeaderIsNotRebindableAndDisposeCancelsAndEndsUse()
     {
-        var provider = new NewInputProvider(GameInput.Load(), new[] { GameInput.Profile("FirstPerson") });
+        var provider = new NewInputProvider(GameScenes.LoadActions(), new[] { Profile("FirstPerson") });
         provider.SetProfile("FirstPerson");
         provider.Activate();
         Assert.Throws<InvalidOperationException>(() => provider.StartRebind("Move", 0, null, null));
