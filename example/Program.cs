@@ -15,8 +15,6 @@ using UnityEngine.UI;
 /// </summary>
 public static class Program
 {
-    private const float FrameTime = 1f / 60f;
-
     public static void Main()
     {
         EngineHost.SoundStarted += (source, clip) => Console.WriteLine($"[Sound] {clip.name}");
@@ -32,7 +30,7 @@ public static class Program
 
             if (words[0] == "wait" && words.Length == 2)
             {
-                EngineHost.RunSeconds(Number(words[1]), FrameTime);
+                EngineHost.RunSeconds(Number(words[1]));
                 Console.WriteLine($"[Screen] scene {SceneManager.GetActiveScene().name}: {string.Join(" | ", UIHost.VisibleTexts())}");
             }
             else if (words[0] == "click" && words.Length >= 2)

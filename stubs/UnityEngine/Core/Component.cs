@@ -37,8 +37,6 @@ namespace UnityEngine
 
         public T GetComponentInParent<T>(bool includeInactive = false) =>
             _gameObject.GetComponentInParent<T>(includeInactive);
-
-        internal override void DestroyNow() => EngineHost.DestroyComponent(this);
     }
 
     public class Behaviour : Component
@@ -60,7 +58,7 @@ namespace UnityEngine
             }
         }
 
-        public bool isActiveAndEnabled => _enabled && _gameObject != null && _gameObject.activeInHierarchy;
+        public bool isActiveAndEnabled => !_destroyed && _enabled && _gameObject != null && _gameObject.activeInHierarchy;
     }
 
     public class MonoBehaviour : Behaviour

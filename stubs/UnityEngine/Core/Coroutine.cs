@@ -50,7 +50,7 @@ namespace UnityEngine
             _routine = routine;
         }
 
-        internal bool IsFinished => _done || _stopped || _owner == null;
+        internal bool IsFinished => _done || _stopped;
 
         /// <summary>
         /// A routine resumes at most once a frame, and never in the frame it last ran.
@@ -66,8 +66,6 @@ namespace UnityEngine
                     return Time.time >= _resumeAt;
                 case WaitForSecondsRealtime _:
                     return Time.unscaledTime >= _resumeAt;
-                case Coroutine inner:
-                    return inner.IsFinished;
                 default:
                     return true;
             }
@@ -104,9 +102,6 @@ namespace UnityEngine
                     break;
                 case WaitForSecondsRealtime wait:
                     _resumeAt = Time.unscaledTime + wait._seconds;
-                    break;
-                case IEnumerator nested:
-                    _waitingOn = _owner.StartCoroutine(nested);
                     break;
             }
         }

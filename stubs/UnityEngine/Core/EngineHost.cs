@@ -4,6 +4,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using System.Threading;
 
@@ -12,7 +13,6 @@ namespace UnityEngine
     public static class EngineHost
     {
         private static readonly Dictionary<string, Action> _sceneBuilders = new Dictionary<string, Action>();
-        private static readonly List<SceneData> _scenes = new List<SceneData>();
         private static readonly List<GameObject> _gameObjects = new List<GameObject>();
         private static readonly List<MonoBehaviour> _behaviours = new List<MonoBehaviour>();
         private static readonly List<Coroutine> _coroutines = new List<Coroutine>();
@@ -26,8 +26,6 @@ namespace UnityEngine
 
         private static SceneData _activeScene;
         private static SceneData _dontDestroyOnLoad;
-        private static SceneData _loadingScene;
-        private static int _nextSceneHandle;
         private static int _suspendMessages;
 
         /// <summary>
@@ -67,19 +65,16 @@ namespace UnityEngine
             _destroyQueue.Clear();
             _pendingLoads.Clear();
             _sceneBuilders.Clear();
-            _scenes.Clear();
             _context.Clear();
             _suspendMessages = 0;
-            _loadingScene = null;
             QuitRequested = false;
             Time.ResetClock();
             Cursor.visible = true;
             Cursor.lockState = CursorLockMode.None;
             Random.InitState(0);
 
-            _dontDestroyOnLoad = new SceneData(++_nextSceneHandle, "DontDestroyOnLoad") { isLoaded = true };
-            _activeScene = new SceneData(++_nextSceneHandle, "Untitled") { isLoaded = true };
-            _scenes.Add(_activeScene);
+            _dontDestroyOnLoad = new SceneData("DontDestroyOnLoad") { isLoaded = true };
+            _activeScene = new SceneData("Untitled") { isLoaded = true };
             SynchronizationContext.SetSynchronizationContext(_context);
         }
 
@@ -115,11 +110,11 @@ namespace UnityEngine
             Time.Advance(deltaTime);
             CompletePendingLoads();
 
-            MonoBehaviour[] snapshot = SortedSnapshot();
+            MonoBehaviour[] snapshot = InExecutionOrder(_behaviours);
 
             foreach (MonoBehaviour behaviour in snapshot)
             {
-                if (!behaviour._started && IsLive(behaviour))
+                if (!behaviour._started && behaviour.isActiveAndEnabled)
                 {
                     behaviour._started = true;
                     SendMessage(behaviour, "Start");
@@ -128,7 +123,7 @@ namespace UnityEngine
 
             foreach (MonoBehaviour behaviour in snapshot)
             {
-                if (behaviour._started && IsLive(behaviour))
+                if (behaviour._started && behaviour.isActiveAndEnabled)
                     SendMessage(behaviour, "Update");
             }
 
@@ -136,7 +131,7 @@ namespace UnityEngine
 
             foreach (MonoBehaviour behaviour in snapshot)
             {
-                if (behaviour._started && IsLive(behaviour))
+                if (behaviour._started && behaviour.isActiveAndEnabled)
                     SendMessage(behaviour, "LateUpdate");
             }
 
@@ -145,14 +140,14 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// Runs frames of the given length until the given time has passed or the game quits.
+        /// Runs 1/60 s frames until the given time has passed or the game quits.
         /// </summary>
-        public static void RunSeconds(float seconds, float deltaTime = 1f / 60f)
+        public static void RunSeconds(float seconds)
         {
-            int frames = Mathf.Max(1, Mathf.RoundToInt(seconds / deltaTime));
+            int frames = Mathf.Max(1, Mathf.RoundToInt(seconds / (1f / 60f)));
 
             for (int i = 0; i < frames && !QuitRequested; i++)
-                RunFrame(deltaTime);
+                RunFrame();
         }
 
         internal static void RaiseSoundStarted(AudioSource source, AudioClip clip) => SoundStarted?.Invoke(source, clip);
@@ -165,7 +160,7 @@ namespace UnityEngine
         internal static AsyncOperation QueueSceneLoad(string sceneName)
         {
             var operation = new AsyncOperation();
-            _pendingLoads.Add((new SceneData(++_nextSceneHandle, sceneName), operation));
+            _pendingLoads.Add((new SceneData(sceneName), operation));
             return operation;
         }
 
@@ -176,19 +171,11 @@ namespace UnityEngine
                 (SceneData scene, AsyncOperation operation) = _pendingLoads[0];
                 _pendingLoads.RemoveAt(0);
 
-                foreach (SceneData old in _scenes.ToArray())
-                {
-                    foreach (GameObject root in old.roots.ToArray())
-                        DestroyGameObject(root);
+                foreach (GameObject root in _activeScene.roots.ToArray())
+                    DestroyGameObject(root);
 
-                    old.isLoaded = false;
-                }
-
-                _scenes.Clear();
-                _scenes.Add(scene);
+                _activeScene.isLoaded = false;
                 _activeScene = scene;
-
-                _loadingScene = scene;
                 _suspendMessages++;
 
                 try
@@ -202,7 +189,6 @@ namespace UnityEngine
                 finally
                 {
                     _suspendMessages--;
-                    _loadingScene = null;
                 }
 
                 scene.isLoaded = true;
@@ -226,7 +212,7 @@ namespace UnityEngine
         internal static void Register(GameObject gameObject)
         {
             _gameObjects.Add(gameObject);
-            gameObject._scene = _loadingScene ?? _activeScene;
+            gameObject._scene = _activeScene;
             gameObject._scene.roots.Add(gameObject);
         }
 
@@ -239,47 +225,27 @@ namespace UnityEngine
                 _behaviours.Add(behaviour);
         }
 
+        /// <summary>
+        /// Swaps in a RectTransform. It only comes through RequireComponent while an object is
+        /// made or cloned, so the old transform has no parent, children or pose yet.
+        /// </summary>
         internal static Component ReplaceTransform(GameObject gameObject, Transform replacement)
         {
-            Transform old = gameObject.transform;
             replacement._gameObject = gameObject;
-            replacement.CopyPoseFrom(old);
-            replacement._parent = old._parent;
-            replacement._children.AddRange(old._children);
-
-            foreach (Transform child in old._children)
-                child._parent = replacement;
-
-            if (old._parent != null)
-                old._parent._children[old._parent._children.IndexOf(old)] = replacement;
-
             gameObject._components[0] = replacement;
             return replacement;
         }
 
+        /// <summary>
+        /// Puts a root object under a parent: the only move the game and the clones make.
+        /// </summary>
         internal static void Reparent(Transform transform, Transform newParent)
         {
             GameObject gameObject = transform.gameObject;
-            bool wasRoot = transform._parent == null;
-
-            if (wasRoot)
-                gameObject._scene?.roots.Remove(gameObject);
-            else
-                transform._parent._children.Remove(transform);
-
+            gameObject._scene.roots.Remove(gameObject);
             transform._parent = newParent;
-
-            if (newParent == null)
-            {
-                gameObject._scene ??= _activeScene;
-                gameObject._scene.roots.Add(gameObject);
-            }
-            else
-            {
-                newParent._children.Add(transform);
-                SetScene(transform, newParent.root.gameObject._scene);
-            }
-
+            newParent._children.Add(transform);
+            SetScene(transform, newParent.root.gameObject._scene);
             RefreshActivation(gameObject);
         }
 
@@ -307,12 +273,11 @@ namespace UnityEngine
             if (_suspendMessages > 0 || gameObject._destroyed)
                 return;
 
-            var behaviours = new List<MonoBehaviour>();
-            CollectBehaviours(gameObject.transform, behaviours);
+            MonoBehaviour[] behaviours = gameObject.GetComponentsInChildren<MonoBehaviour>(true);
 
             foreach (MonoBehaviour behaviour in behaviours)
             {
-                if (behaviour._enabledSent && !IsLive(behaviour))
+                if (behaviour._enabledSent && !behaviour.isActiveAndEnabled)
                 {
                     behaviour._enabledSent = false;
                     SendMessage(behaviour, "OnDisable");
@@ -322,9 +287,7 @@ namespace UnityEngine
                     StopCoroutines(behaviour);
             }
 
-            behaviours.Sort((a, b) => ExecutionOrder(a).CompareTo(ExecutionOrder(b)));
-
-            foreach (MonoBehaviour behaviour in behaviours)
+            foreach (MonoBehaviour behaviour in InExecutionOrder(behaviours))
             {
                 if (behaviour._destroyed || !behaviour.gameObject.activeInHierarchy)
                     continue;
@@ -335,28 +298,13 @@ namespace UnityEngine
                     SendMessage(behaviour, "Awake");
                 }
 
-                if (!behaviour._enabledSent && IsLive(behaviour))
+                if (!behaviour._enabledSent && behaviour.isActiveAndEnabled)
                 {
                     behaviour._enabledSent = true;
                     SendMessage(behaviour, "OnEnable");
                 }
             }
         }
-
-        private static void CollectBehaviours(Transform node, List<MonoBehaviour> behaviours)
-        {
-            foreach (Component component in node.gameObject._components)
-            {
-                if (component is MonoBehaviour behaviour)
-                    behaviours.Add(behaviour);
-            }
-
-            foreach (Transform child in node._children)
-                CollectBehaviours(child, behaviours);
-        }
-
-        private static bool IsLive(MonoBehaviour behaviour) =>
-            !behaviour._destroyed && behaviour.enabled && behaviour.gameObject.activeInHierarchy;
 
         internal static void QueueDestroy(Object obj)
         {
@@ -379,8 +327,7 @@ namespace UnityEngine
             if (gameObject._destroyed)
                 return;
 
-            var behaviours = new List<MonoBehaviour>();
-            CollectBehaviours(gameObject.transform, behaviours);
+            MonoBehaviour[] behaviours = gameObject.GetComponentsInChildren<MonoBehaviour>(true);
 
             foreach (MonoBehaviour behaviour in behaviours)
             {
@@ -426,30 +373,6 @@ namespace UnityEngine
 
             foreach (Transform child in node._children)
                 MarkDestroyed(child);
-        }
-
-        internal static void DestroyComponent(Component component)
-        {
-            if (component is Transform)
-                return;
-
-            if (component is MonoBehaviour behaviour)
-            {
-                if (behaviour._enabledSent)
-                {
-                    behaviour._enabledSent = false;
-                    SendMessage(behaviour, "OnDisable");
-                }
-
-                if (behaviour._awoken)
-                    SendMessage(behaviour, "OnDestroy");
-
-                _behaviours.Remove(behaviour);
-                StopCoroutines(behaviour);
-            }
-
-            component._destroyed = true;
-            component.gameObject._components.Remove(component);
         }
 
         /// <summary>
@@ -580,23 +503,11 @@ namespace UnityEngine
             });
         }
 
-        private static MonoBehaviour[] SortedSnapshot()
-        {
-            var snapshot = new List<MonoBehaviour>(_behaviours);
-            // List.Sort is not stable, so the registration index breaks ties.
-            var index = new Dictionary<MonoBehaviour, int>();
-
-            for (int i = 0; i < snapshot.Count; i++)
-                index[snapshot[i]] = i;
-
-            snapshot.Sort((a, b) =>
-            {
-                int order = ExecutionOrder(a).CompareTo(ExecutionOrder(b));
-                return order != 0 ? order : index[a].CompareTo(index[b]);
-            });
-
-            return snapshot.ToArray();
-        }
+        /// <summary>
+        /// A stable sort: behaviours of the same order keep the order they were given in.
+        /// </summary>
+        private static MonoBehaviour[] InExecutionOrder(IEnumerable<MonoBehaviour> behaviours) =>
+            behaviours.OrderBy(ExecutionOrder).ToArray();
 
         private static int ExecutionOrder(MonoBehaviour behaviour)
         {
@@ -662,10 +573,6 @@ namespace UnityEngine
                 lock (_lock)
                     _posted.Add((callback, state));
             }
-
-            public override void Send(SendOrPostCallback callback, object state) => callback(state);
-
-            public override SynchronizationContext CreateCopy() => this;
 
             public void Clear()
             {

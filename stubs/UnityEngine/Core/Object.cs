@@ -63,13 +63,8 @@ namespace UnityEngine
                 obj.DestroyNow();
         }
 
-        public static void DontDestroyOnLoad(Object target)
-        {
-            GameObject gameObject = target as GameObject ?? (target as Component)?.gameObject;
-
-            if (gameObject != null)
-                EngineHost.MoveToDontDestroyOnLoad(gameObject.transform.root.gameObject);
-        }
+        public static void DontDestroyOnLoad(Object target) =>
+            EngineHost.MoveToDontDestroyOnLoad(((GameObject)target).transform.root.gameObject);
 
         public static T Instantiate<T>(T original) where T : Object => Instantiate(original, null);
 
@@ -80,13 +75,6 @@ namespace UnityEngine
 
             if (original is GameObject gameObject)
                 return (T)(Object)EngineHost.CloneGameObject(gameObject, parent);
-
-            if (original is Component component)
-            {
-                GameObject clone = EngineHost.CloneGameObject(component.gameObject, parent);
-                int index = component.gameObject._components.IndexOf(component);
-                return (T)(Object)clone._components[index];
-            }
 
             Object copy = original.CloneObject();
             copy._name = original.name + "(Clone)";
@@ -113,13 +101,7 @@ namespace UnityEngine
             var found = new List<T>();
 
             foreach (GameObject gameObject in EngineHost.ActiveGameObjects())
-            {
-                foreach (Component component in gameObject._components)
-                {
-                    if (component is T typed)
-                        found.Add(typed);
-                }
-            }
+                found.AddRange(gameObject.GetComponents<T>());
 
             return found.ToArray();
         }

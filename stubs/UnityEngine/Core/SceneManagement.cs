@@ -7,14 +7,12 @@ namespace UnityEngine
 {
     internal sealed class SceneData
     {
-        public readonly int handle;
         public readonly string name;
         public readonly List<GameObject> roots = new List<GameObject>();
         public bool isLoaded;
 
-        public SceneData(int handle, string name)
+        public SceneData(string name)
         {
-            this.handle = handle;
             this.name = name;
         }
     }
@@ -45,21 +43,11 @@ namespace UnityEngine.SceneManagement
 
         public string name => _data?.name;
 
-        public int handle => _data?.handle ?? 0;
-
         public bool isLoaded => _data != null && _data.isLoaded;
 
         public bool IsValid() => _data != null;
 
         public GameObject[] GetRootGameObjects() => _data == null ? new GameObject[0] : _data.roots.ToArray();
-
-        public static bool operator ==(Scene a, Scene b) => a._data == b._data;
-
-        public static bool operator !=(Scene a, Scene b) => a._data != b._data;
-
-        public override bool Equals(object other) => other is Scene scene && scene == this;
-
-        public override int GetHashCode() => handle;
     }
 
     public static class SceneManager

@@ -10,7 +10,7 @@ namespace UnityEngine
         public static float unscaledDeltaTime { get; private set; }
         public static float time { get; private set; }
         public static float unscaledTime { get; private set; }
-        public static float fixedDeltaTime { get; set; } = 0.02f;
+        public static float fixedDeltaTime => 0.02f;
         public static float timeScale { get; set; } = 1f;
         public static int frameCount { get; private set; }
 
@@ -26,7 +26,6 @@ namespace UnityEngine
         internal static void ResetClock()
         {
             deltaTime = unscaledDeltaTime = time = unscaledTime = 0f;
-            fixedDeltaTime = 0.02f;
             timeScale = 1f;
             frameCount = 0;
         }
@@ -58,8 +57,8 @@ namespace UnityEngine
 
     public static class Screen
     {
-        public static int width { get; set; } = 1920;
-        public static int height { get; set; } = 1080;
+        public static int width => 1920;
+        public static int height => 1080;
     }
 
     public enum CursorLockMode

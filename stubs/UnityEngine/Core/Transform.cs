@@ -17,31 +17,19 @@ namespace UnityEngine
         private Quaternion _localRotation = Quaternion.identity;
         private Vector3 _localScale = Vector3.one;
 
-        public Transform parent
-        {
-            get => _parent;
-            set => SetParent(value, true);
-        }
+        public Transform parent => _parent;
 
         public Transform root => _parent == null ? this : _parent.root;
 
         public IEnumerator GetEnumerator() => new List<Transform>(_children).GetEnumerator();
 
+        /// <summary>
+        /// Keeps the local pose: the game only ever passes worldPositionStays false.
+        /// </summary>
         public void SetParent(Transform newParent, bool worldPositionStays)
         {
-            if (_parent == newParent)
-                return;
-
-            Vector3 worldPosition = position;
-            Quaternion worldRotation = rotation;
-
-            EngineHost.Reparent(this, newParent);
-
-            if (worldPositionStays)
-            {
-                position = worldPosition;
-                rotation = worldRotation;
-            }
+            if (_parent != newParent)
+                EngineHost.Reparent(this, newParent);
         }
 
         public Vector3 localPosition

@@ -4,9 +4,10 @@ namespace UnityEngine
 {
     public sealed class Camera : Behaviour
     {
-        public float fieldOfView { get; set; } = 60f;
-
-        public float aspect => (float)Screen.width / Screen.height;
+        /// <summary>
+        /// Unity's default field of view; the game sets none.
+        /// </summary>
+        private const float FieldOfView = 60f;
 
         /// <summary>
         /// The first enabled, active camera tagged MainCamera.
@@ -17,7 +18,7 @@ namespace UnityEngine
             {
                 foreach (Camera camera in Object.FindObjectsByType<Camera>())
                 {
-                    if (camera.enabled && camera.CompareTag("MainCamera"))
+                    if (camera.enabled && camera.gameObject.CompareTag("MainCamera"))
                         return camera;
                 }
 
@@ -25,11 +26,10 @@ namespace UnityEngine
             }
         }
 
-        public bool CompareTag(string value) => gameObject.CompareTag(value);
-
         public Ray ScreenPointToRay(Vector3 position)
         {
-            float halfHeight = Mathf.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad);
+            float halfHeight = Mathf.Tan(FieldOfView * 0.5f * Mathf.Deg2Rad);
+            float aspect = (float)Screen.width / Screen.height;
             var local = new Vector3(
                 (2f * position.x / Screen.width - 1f) * halfHeight * aspect,
                 (2f * position.y / Screen.height - 1f) * halfHeight,

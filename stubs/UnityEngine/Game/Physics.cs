@@ -22,9 +22,6 @@ namespace UnityEngine
 
     public class Collider : Component
     {
-        public bool enabled { get; set; } = true;
-        public bool isTrigger { get; set; }
-
         /// <summary>
         /// Distance along the ray to the collider's surface, or null when the ray misses it or
         /// starts inside it.
@@ -34,13 +31,12 @@ namespace UnityEngine
 
     public sealed class BoxCollider : Collider
     {
-        public Vector3 center { get; set; } = Vector3.zero;
         public Vector3 size { get; set; } = Vector3.one;
 
         internal override float? Intersect(Ray ray)
         {
-            Vector3 origin = transform.InverseTransformPoint(ray.origin) - center;
-            Vector3 direction = transform.InverseTransformPoint(ray.origin + ray.direction) - center - origin;
+            Vector3 origin = transform.InverseTransformPoint(ray.origin);
+            Vector3 direction = transform.InverseTransformPoint(ray.origin + ray.direction) - origin;
             Vector3 half = size * 0.5f;
             float near = float.NegativeInfinity;
             float far = float.PositiveInfinity;
@@ -69,7 +65,7 @@ namespace UnityEngine
             if (near > far || near < 0f)
                 return null;
 
-            Vector3 localHit = origin + direction * near + center;
+            Vector3 localHit = origin + direction * near;
             return Vector3.Distance(ray.origin, transform.TransformPoint(localHit));
         }
     }
@@ -79,27 +75,29 @@ namespace UnityEngine
     /// </summary>
     public sealed class CharacterController : Collider
     {
-        public float height { get; set; } = 2f;
-        public Vector3 center { get; set; } = Vector3.zero;
-        public float stepOffset { get; set; } = 0.3f;
+        /// <summary>
+        /// Unity's defaults, which the game keeps: height 2 around the pivot, step offset 0.3.
+        /// </summary>
+        private const float FootOffset = -1f;
+        private const float StepOffset = 0.3f;
+
         public bool isGrounded { get; private set; }
 
         public void Move(Vector3 motion)
         {
             Vector3 target = transform.position + motion;
-            float footOffset = center.y - height * 0.5f;
-            float footY = transform.position.y + footOffset;
+            float footY = transform.position.y + FootOffset;
             float targetFootY = footY + motion.y;
             isGrounded = false;
 
-            var probe = new Ray(new Vector3(target.x, footY + stepOffset, target.z), Vector3.down);
+            var probe = new Ray(new Vector3(target.x, footY + StepOffset, target.z), Vector3.down);
 
             if (motion.y <= 0f &&
-                Physics.Raycast(probe, out RaycastHit hit, stepOffset + Mathf.Max(0f, -motion.y) + 0.01f, -1,
+                Physics.Raycast(probe, out RaycastHit hit, StepOffset + Mathf.Max(0f, -motion.y) + 0.01f, -1,
                     QueryTriggerInteraction.Ignore) &&
                 hit.point.y >= targetFootY)
             {
-                target.y = hit.point.y - footOffset;
+                target.y = hit.point.y - FootOffset;
                 isGrounded = true;
             }
 
@@ -117,10 +115,7 @@ namespace UnityEngine
 
             foreach (Collider collider in Object.FindObjectsByType<Collider>())
             {
-                if (!collider.enabled || (layerMask & (1 << collider.gameObject.layer)) == 0)
-                    continue;
-
-                if (collider.isTrigger && queryTriggerInteraction == QueryTriggerInteraction.Ignore)
+                if ((layerMask & (1 << collider.gameObject.layer)) == 0)
                     continue;
 
                 float? distance = collider.Intersect(ray);

@@ -1,10 +1,9 @@
 // Stand-in for the Unity engine (UnityEngine.Quaternion): written for this project, not Unity's code.
 using System;
-using System.Globalization;
 
 namespace UnityEngine
 {
-    public struct Quaternion : IEquatable<Quaternion>
+    public struct Quaternion
     {
         private const double SlerpLinearThreshold = 0.9995;
 
@@ -110,14 +109,5 @@ namespace UnityEngine
             Vector3 twiceCross = Vector3.Cross(axis, point) * 2f;
             return point + twiceCross * rotation.w + Vector3.Cross(axis, twiceCross);
         }
-
-        public bool Equals(Quaternion other) => x.Equals(other.x) && y.Equals(other.y) && z.Equals(other.z) && w.Equals(other.w);
-
-        public override bool Equals(object obj) => obj is Quaternion other && Equals(other);
-
-        public override int GetHashCode() => HashCode.Combine(x, y, z, w);
-
-        public override string ToString() =>
-            string.Format(CultureInfo.InvariantCulture, "({0:F5}, {1:F5}, {2:F5}, {3:F5})", x, y, z, w);
     }
 }
