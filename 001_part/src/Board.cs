@@ -49,7 +49,10 @@ public class Board : Interactable
         InitializeItems();
         // Must follow InitializeItems, which hides every item. The first item is the only one
         // visible from the start.
-        _items[0].gameObject.SetActive(true);
+        if (_items[0] != null)
+        {
+            _items[0].gameObject.SetActive(true);
+        }
 
         // Clearing first keeps a repeated Initialize from subscribing the handler twice.
         _subscriptionBag.Clear();
@@ -66,10 +69,10 @@ public class Board : Interactable
         EnterInspection();
 
         // Inspection has already started here. The voice comment waits until every item is shown,
-        // so any hidden item returns early.
+        // so any hidden item returns early; empty slots are skipped as in the other loops.
         foreach (BoardItem item in _items)
         {
-            if (!item.gameObject.activeInHierarchy)
+            if (item != null && !item.gameObject.activeInHierarchy)
             {
                 return;
             }

@@ -51,6 +51,15 @@ public class BoardItem : MonoBehaviour
             _visual = transform;
         }
 
+        // A repeated Initialize turns a flipped item face-up first, so the flipped pose doesn't
+        // become the front rotation while the flag stays set.
+        if (_isFlipped)
+        {
+            _rotationTween?.Kill();
+            _visual.localRotation = _frontRotation;
+            _isFlipped = false;
+        }
+
         // The pose at Initialize is the face-up rotation. Flips are relative to it, so Initialize
         // must run before any Flip.
         _frontRotation = _visual.localRotation;

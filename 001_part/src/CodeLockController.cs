@@ -51,7 +51,7 @@ public class CodeLockController : MonoBehaviour
 
     private void TryPressButton()
     {
-        var camera = Camera.main;
+        var camera = _inspectionCamera != null ? _inspectionCamera : Camera.main;
         if (camera == null) return;
 
         var pointerPosition = _input.ReadValue<Vector2>(PointerAction);

@@ -172,7 +172,7 @@ public class ItemInspectionController : MonoBehaviour
         _rotationAngle -= pointerDeltaX * _rotationSensitivity;
 
         _previewInstance.transform.localRotation =
-            Quaternion.AngleAxis(_rotationAngle, Vector3.up) * _initialRotation;
+            Quaternion.AngleAxis(_rotationAngle, _rotationAxis) * _initialRotation;
     }
 
     public void ExecuteAction()

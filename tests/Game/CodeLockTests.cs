@@ -56,6 +56,21 @@ public class CodeLockTests : GameTest
         Assert.Equal(2, Sounds.FindAll(s => s == "sfx_lockButton").Count);
     }
 
+    [Fact]
+    public void SceneButtonsAreClickedThroughTheAssignedInspectionCamera()
+    {
+        CodeLock codeLock = EnterLock("00000", "55555");
+        var view = new GameObject("InspectionCamera", typeof(Camera)).GetComponent<Camera>();
+        view.transform.position = new Vector3(0f, 1.6f, 0.5f);
+        GameScenes.Set(Find("CodeLock").GetComponent<CodeLockController>(), "_inspectionCamera", view);
+
+        PointAt(Find("Up4Key").transform.position, view);
+        Press("<Mouse>/leftButton");
+        EngineHost.RunSeconds(0.3f);
+
+        Assert.Equal("00001", codeLock.CurrentCode);
+    }
+
     /// <summary>
     /// A lock ahead of the player: five digit wheels with UI buttons, a scene button above and below
     /// each wheel, its camera, the door it opens and the door's animator; then the view entered.

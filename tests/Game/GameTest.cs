@@ -93,11 +93,12 @@ public abstract class GameTest : EngineTest
     }
 
     /// <summary>
-    /// Puts the mouse over a world point as the main camera sees it (1920x1080, fov 60).
+    /// Puts the mouse over a world point as the main camera, or the one given, sees it (1920x1080,
+    /// fov 60).
     /// </summary>
-    protected static void PointAt(Vector3 world)
+    protected static void PointAt(Vector3 world, Camera view = null)
     {
-        Transform camera = Camera.main.transform;
+        Transform camera = (view ?? Camera.main).transform;
         Vector3 local = Quaternion.Inverse(camera.rotation) * (world - camera.position);
         float half = Mathf.Tan(30f * Mathf.Deg2Rad);
         InputHost.SetControl("<Mouse>/position", new Vector2((local.x / local.z / half / (16f / 9f) + 1f) * 960f, (local.y / local.z / half + 1f) * 540f));

@@ -28,14 +28,7 @@ public class LivingRoomTests : GameTest
         Assert.Equal(CursorLockMode.Locked, Cursor.lockState);
 
         Press("<Keyboard>/e");
-        Transform preview = Find("PictureVisual_1(Clone)").transform;
-        InputHost.SetControl("<Mouse>/position", new Vector2(900f, 500f));
-        InputHost.SetControl("<Mouse>/leftButton", 1f);
-        EngineHost.RunFrame();
-        InputHost.SetControl("<Mouse>/position", new Vector2(1000f, 500f));
-        EngineHost.RunFrame();
-        InputHost.SetControl("<Mouse>/leftButton", 0f);
-        Assert.Equal(0f, Vector3.Distance(Quaternion.AngleAxis(-35f, Vector3.up) * Vector3.forward, preview.localRotation * Vector3.forward), 2);
+        AssertCloseUpTurnsAbout(Vector3.up);
 
         Assert.True(UIHost.Click("ActionButton"));
         Assert.Equal(new List<string> { "picture_1" }, picked);
@@ -91,6 +84,30 @@ public class LivingRoomTests : GameTest
         Assert.InRange(Find("ScreenFade").GetComponent<CanvasGroup>().alpha, 0.3f, 0.7f);
         EngineHost.RunSeconds(2f);
         Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
+    }
+
+    [Fact]
+    public void CloseUpTurnsAboutTheAxisItsSettingsGive()
+    {
+        StartLevel();
+        GameScenes.Set(Find("PictureVisual_1").AddComponent<InspectionItemSettings>(), "_rotationAxis", Vector3.right);
+        Press("<Keyboard>/e");
+        AssertCloseUpTurnsAbout(Vector3.right);
+    }
+
+    /// <summary>
+    /// Drags 100 px right over the open close-up, which at sensitivity 0.35 turns it by -35 degrees.
+    /// </summary>
+    private static void AssertCloseUpTurnsAbout(Vector3 axis)
+    {
+        Transform preview = Find("PictureVisual_1(Clone)").transform;
+        InputHost.SetControl("<Mouse>/position", new Vector2(900f, 500f));
+        InputHost.SetControl("<Mouse>/leftButton", 1f);
+        EngineHost.RunFrame();
+        InputHost.SetControl("<Mouse>/position", new Vector2(1000f, 500f));
+        EngineHost.RunFrame();
+        InputHost.SetControl("<Mouse>/leftButton", 0f);
+        Assert.Equal(0f, Vector3.Distance(Quaternion.AngleAxis(-35f, axis) * Vector3.forward, preview.localRotation * Vector3.forward), 2);
     }
 
     [Fact]
